@@ -1,0 +1,6 @@
+namespace peltaRia.Data
+{
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,27 @@
+namespace peltaRia.Data.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class ADDlie : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(ADDlie));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201712080523289_ADDlie"; }
+        }
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace peltaRia.Data.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class addQCDistributionRegisterInfo : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(addQCDistributionRegisterInfo));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201701130721544_addQCDistributionRegisterInfo"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

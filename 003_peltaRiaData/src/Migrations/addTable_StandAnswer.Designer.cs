@@ -1,0 +1,28 @@
+namespace peltaRia.Data.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class addTable_StandAnswer : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(addTable_StandAnswer));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201701311239107_addTable_StandAnswer"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}
