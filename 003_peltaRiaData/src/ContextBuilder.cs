@@ -3,7 +3,6 @@ using System.Data.Entity;
 using System.Data.Entity.Core.EntityClient;
 using System.Data.Entity.Migrations;
 using System.Data.OleDb;
-using PalGain.Core.Exceptions;
 using peltaRia.Data.DBContext;
 using peltaRia.Data.Migrations;
 

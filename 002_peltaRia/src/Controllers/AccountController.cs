@@ -1,6 +1,5 @@
 using PalGain.Core;
 using peltaRia.Data.Domain.Account;
-using peltaRia.Data.Domain.Log;
 using peltaRia.Models;
 using peltaRia.Service.Account;
 using System;

@@ -6,8 +6,6 @@ using System.Web.Mvc;
 using BatchService.Framework.Utility;
 using peltaRia.Data.Domain;
 using peltaRia.Data.Domain.Account;
-using peltaRia.Data.Repository;
-using peltaRia.Data.Specifications.Account;
 using peltaRia.Service.Account;
 using PalGain.Core;
 using peltaRia.App_Start.Attribute;

@@ -6,7 +6,6 @@ using System.Data;
 using peltaRia.Data.Domain.Account;
 using peltaRia.Data.Domain.Backstage;
 using Newtonsoft.Json;
-using DotExtensions;
 
 namespace peltaRia.Service.Account
 {

@@ -1,4 +1,3 @@
-using PalGain.Core.Data;
 using peltaRia.Data.Domain.Backstage;
 
 namespace peltaRia.Service.QC

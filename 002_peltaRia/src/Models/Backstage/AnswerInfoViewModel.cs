@@ -1,4 +1,3 @@
-using peltaRia.Library;
 using System;
 using System.Linq;
 using System.Web;

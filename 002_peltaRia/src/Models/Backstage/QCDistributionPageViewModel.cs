@@ -5,9 +5,7 @@ using System.Web;
 using PalGain.Core;
 using peltaRia.Data.Domain.Account;
 using peltaRia.Data.Domain.Backstage;
-using peltaRia.Data.Domain.Common;
 using peltaRia.Service.Account;
-using peltaRia.Service.Admin;
 using peltaRia.Service.Common;
 using peltaRia.Service.QC;
 

@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json.Linq;
 using peltaRia.Models;
+using BatchService.Framework.Utility;
 
 
 namespace peltaRia.Models.Backstage

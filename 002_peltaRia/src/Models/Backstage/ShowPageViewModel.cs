@@ -1,13 +1,9 @@
 using BatchService.Framework.Utility;
-using DotExtensions;
 using peltaRia.Data.Domain.Backstage;
-using peltaRia.Data.Repository.Backstage;
-using peltaRia.Models.Common;
 using peltaRia.Service.QC;
 using System.Collections.Generic;
 using System.Linq;
 using PalGain.Core;
-using peltaRia.Data.Domain.User;
 using System;
 using peltaRia.Service.Account;
 using peltaRia.Data.Domain.Account;

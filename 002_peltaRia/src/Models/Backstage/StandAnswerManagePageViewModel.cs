@@ -1,8 +1,6 @@
 using peltaRia.Data.Domain.Backstage;
 using peltaRia.Service.QC;
-using DotExtensions;
 using PalGain.Core;
-using peltaRia.Models.Common;
 using System.Collections.Generic;
 using System.Linq;
 

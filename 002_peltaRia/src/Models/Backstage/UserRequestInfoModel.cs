@@ -1,7 +1,5 @@
 using peltaRia.Data.Domain.Account;
-using peltaRia.Data.Repository.Permission;
 using peltaRia.Service.Account;
-using peltaRia.Service.Filter;
 using BatchService.Framework.Utility;
 using PalGain.Core;
 using System;

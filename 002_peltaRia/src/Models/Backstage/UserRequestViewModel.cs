@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PalGain;
 using PalGain.Core;
 using peltaRia.Data.Domain.Account;
 using peltaRia.Service.Account;

@@ -1,9 +1,6 @@
-using DotExtensions;
 using PalGain.Core;
 using peltaRia.Data.Domain.Account;
-using peltaRia.Data.Domain.System;
 using peltaRia.Service.Account;
-using peltaRia.Service.System;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +53,7 @@ namespace peltaRia.Models.Backstage
         /// name are non-empty and name is one of the six fields below. Otherwise every application
         /// in state SId is counted.
         /// </summary>
-        public static UserRequestViewModel1 GetUserRequestViewModel(int PageIndex, int SId,string where,string name,string admin)
+        public static UserRequestViewModel1 GetUserRequestViewModel(int PageIndex, int SId,string where = null,string name = null,string admin = null)
         {          
             var model = new UserRequestViewModel1();
             //先得到所有数

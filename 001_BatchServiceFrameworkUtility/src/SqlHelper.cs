@@ -1,0 +1,65 @@
+using System.Configuration;
+using System.Data;
+using System.Data.Common;
+
+namespace BatchService.Framework.Utility
+{
+    /// <summary>
+    /// ADO.NET helper. Connections come from the DbProviderFactory that the appSetting
+    /// DbProviderName names (System.Data.SqlClient when unset).
+    /// </summary>
+    public static class SqlHelper
+    {
+        private static DbProviderFactory Factory
+        {
+            get { return DbProviderFactories.GetFactory(ConfigurationManager.AppSettings["DbProviderName"] ?? "System.Data.SqlClient"); }
+        }
+
+        private static DbCommand CreateCommand(DbConnection connection, CommandType commandType, string commandText)
+        {
+            var command = connection.CreateCommand();
+            command.CommandType = commandType;
+            command.CommandText = commandText;
+            return command;
+        }
+
+        private static DbConnection Open(string connectionString)
+        {
+            var connection = Factory.CreateConnection();
+            connection.ConnectionString = connectionString;
+            connection.Open();
+            return connection;
+        }
+
+        public static DataSet ExecuteDataset(string connectionString, CommandType commandType, string commandText)
+        {
+            using (var connection = Open(connectionString))
+            using (var command = CreateCommand(connection, commandType, commandText))
+            {
+                var adapter = Factory.CreateDataAdapter();
+                adapter.SelectCommand = command;
+                var ds = new DataSet();
+                adapter.Fill(ds);
+                return ds;
+            }
+        }
+
+        public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText)
+        {
+            using (var connection = Open(connectionString))
+            using (var command = CreateCommand(connection, commandType, commandText))
+            {
+                return command.ExecuteNonQuery();
+            }
+        }
+
+        public static object ExecuteScalar(string connectionString, CommandType commandType, string commandText)
+        {
+            using (var connection = Open(connectionString))
+            using (var command = CreateCommand(connection, commandType, commandText))
+            {
+                return command.ExecuteScalar();
+            }
+        }
+    }
+}
