@@ -24,7 +24,22 @@ namespace peltaRia.Controllers
 
         public ActionResult UserRequest()
         {
-            return View();
+            return View(new UserRequestInfo());
+        }
+
+        /// <summary>
+        /// Stores a lab's application as new (State 0) for the back office to review.
+        /// </summary>
+        [HttpPost]
+        public ActionResult UserRequest(UserRequestInfo info)
+        {
+            info.Id = 0;
+            info.State = 0;
+            info.RequestTime = DateTime.Now;
+            info.UpdateTime = info.RequestTime;
+            PalGainEngine.Instance.Resolve<AccountService>().InsertUserRequestInfo(info);
+            ViewBag.Message = "申请已提交，审核通过后将以邮件通知。";
+            return View(new UserRequestInfo());
         }
 
 

@@ -61,6 +61,19 @@ namespace peltaRia.Controllers
         }
 
         /// <summary>
+        /// Queues the lab's message.
+        /// </summary>
+        [UserLogin]
+        [HttpPost]
+        public ActionResult ContactUs(EmeilInfoModel info)
+        {
+            var entity = EmeilInfoModel.FormEntity(info);
+            entity.SendOutDatetime = DateTime.Now;
+            m_AccountService.InserEmilinfo(entity);
+            return Json("ok");
+        }
+
+        /// <summary>
         /// 修改密码
         /// </summary>
         /// <returns></returns>

@@ -1122,7 +1122,7 @@ namespace peltaRia.Service.QC
                 {
                     while (qcDistribution.QCDistributionRegisters.Count > 0)
                     {
-                        qcDistribution.QCDistributionRegisters.ForEach(x =>
+                        qcDistribution.QCDistributionRegisters.ToList().ForEach(x =>
                         {
                             DeleteQcDistributionRegister(x);
                         });

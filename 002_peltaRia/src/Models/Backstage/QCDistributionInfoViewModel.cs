@@ -76,9 +76,12 @@ namespace peltaRia.Models.Backstage
             return viewModel;
         }
 
+        /// <summary>
+        /// The round with one page of the approved labs, as the distribution page lists them.
+        /// </summary>
         public static QCDistributionInfoViewModel FromEntity(QCDistribution entity, int currentPageIndex, int maxItemCount)
         {
-            return null;
+            return new QCDistributionPageViewModel(entity.Id, currentPageIndex, maxItemCount).CurrentQCDistribution;
         }
 
         /// <summary>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="peltaRia.MvcApplication" Language="C#" %>
