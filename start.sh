@@ -39,7 +39,7 @@ CONF
 pids=()
 stop() { kill "${pids[@]}" 2>/dev/null || true; }
 trap stop EXIT INT TERM
-python3 -m aiosmtpd -n -l 127.0.0.1:25 > "$RUN/smtp.log" 2>&1 & pids+=($!)
+/usr/bin/python3 -u -m aiosmtpd -n -l 127.0.0.1:25 > "$RUN/smtp.log" 2>&1 & pids+=($!)
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9000 > "$RUN/site.log" 2>&1 & pids+=($!)
 nginx -c "$RUN/nginx.conf" -p "$RUN" & pids+=($!)
 echo "peltaRia: http://127.0.0.1:8080/  (back office: http://127.0.0.1:8080/Backstage/Login); logs in $RUN"

@@ -52,7 +52,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// Inserts the children added to a parent's list, then sets each mapped relation from its
+        /// Inserts the new children (Id 0) added to a parent's list, then sets each mapped relation from its
         /// key: the registration's lab and round, the lists of both, and the round's answer
         /// (deleted with its round).
         /// </summary>
@@ -66,19 +66,19 @@ namespace SqlServerStandIn
                 var answers = SetFor(typeof(StandAnswerInfo));
                 foreach (QCDistribution round in rounds.Rows)
                 {
-                    foreach (var registration in (round.QCDistributionRegisters ?? new List<QCDistributionRegisterInfo>()).Where(r => !registrations.Holds(r)))
+                    foreach (var registration in (round.QCDistributionRegisters ?? new List<QCDistributionRegisterInfo>()).Where(r => r.Id == 0))
                     {
                         registration.QCDistributionId = round.Id;
                         registrations.AddRow(registration);
                     }
-                    if (round.StandAnswer != null && !answers.Holds(round.StandAnswer))
+                    if (round.StandAnswer != null && round.StandAnswer.Id == 0)
                     {
                         answers.AddRow(round.StandAnswer);
                     }
                 }
                 foreach (UserRequestInfo lab in labs.Rows)
                 {
-                    foreach (var registration in (lab.QCDistributionRegisterInfos ?? new List<QCDistributionRegisterInfo>()).Where(r => !registrations.Holds(r)))
+                    foreach (var registration in (lab.QCDistributionRegisterInfos ?? new List<QCDistributionRegisterInfo>()).Where(r => r.Id == 0))
                     {
                         registration.LabId = lab.Id;
                         registrations.AddRow(registration);
