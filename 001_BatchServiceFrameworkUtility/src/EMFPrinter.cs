@@ -63,7 +63,7 @@ namespace BatchService.Framework.Utility
                                         (float)((_topMm + ToMillimetres(Child(textbox, "Top"), 0)) * UnitsPerMillimetre));
                 using (var path = new GraphicsPath())
                 {
-                    path.AddString(text, FontFamilyFor(text), 0, (float)(fontSize * UnitsPerMillimetre), origin, StringFormat.GenericDefault);
+                    path.AddString(text, Font(), 0, (float)(fontSize * UnitsPerMillimetre), origin, StringFormat.GenericDefault);
                     path.Flatten();
                     var points = path.PathPoints;
                     var types = path.PathTypes;
@@ -93,7 +93,7 @@ namespace BatchService.Framework.Utility
             return element.Elements().FirstOrDefault(e => e.Name.LocalName == name);
         }
 
-        private static FontFamily FontFamilyFor(string text)
+        private static FontFamily Font()
         {
             try
             {
@@ -139,6 +139,7 @@ namespace BatchService.Framework.Utility
                 return value;
             }
             var text = "";
+            value = Regex.Replace(value, @",\s*""\w+""\s*\)", ")");
             foreach (Match part in Regex.Matches(value, "\"((?:[^\"]|\"\")*)\"|Fields!(\\w+)\\.Value"))
             {
                 if (part.Groups[2].Success)
@@ -155,29 +156,29 @@ namespace BatchService.Framework.Utility
         }
 
         /// <summary>
-        /// An EMF file: header, a black solid brush, the alternate fill mode and one
-        /// EMR_POLYPOLYGON16 of all outlines.
+        /// An EMF file: header, a black and a white solid brush, and one EMR_POLYGON16 per outline
+        /// in path order: outlines turning as the largest one does are filled black, the others
+        /// (the holes of letters) white.
         /// </summary>
         private byte[] WriteEmf(List<PointF[]> polygons)
         {
             int width = (int)(_widthMm * UnitsPerMillimetre), height = (int)(_heightMm * UnitsPerMillimetre);
             var records = new List<byte[]>
             {
-                Record(39, 1, 0, 0, 0),   // EMR_CREATEBRUSHINDIRECT: handle 1, BS_SOLID, black
-                Record(37, 1),            // EMR_SELECTOBJECT
-                Record(19, 1)             // EMR_SETPOLYFILLMODE: ALTERNATE
+                Record(39, 1, 0, 0, 0),          // EMR_CREATEBRUSHINDIRECT: handle 1, BS_SOLID, black
+                Record(39, 2, 0, 0xFFFFFF, 0)    // handle 2, white
             };
-            if (polygons.Count > 0)
+            double outer = polygons.Select(Area).OrderByDescending(Math.Abs).FirstOrDefault();
+            foreach (var polygon in polygons)
             {
-                var data = new List<int> { 0, 0, width - 1, height - 1, polygons.Count, polygons.Sum(p => p.Length) };
-                data.AddRange(polygons.Select(p => p.Length));
-                var bytes = data.SelectMany(BitConverter.GetBytes).ToList();
-                foreach (var point in polygons.SelectMany(p => p))
+                records.Add(Record(37, Math.Sign(Area(polygon)) == Math.Sign(outer) ? 1 : 2));   // EMR_SELECTOBJECT
+                var bytes = new[] { 0, 0, width - 1, height - 1, polygon.Length }.SelectMany(BitConverter.GetBytes).ToList();
+                foreach (var point in polygon)
                 {
                     bytes.AddRange(BitConverter.GetBytes((short)Math.Round(point.X)));
                     bytes.AddRange(BitConverter.GetBytes((short)Math.Round(point.Y)));
                 }
-                records.Add(Record(91, bytes.ToArray()));   // EMR_POLYPOLYGON16
+                records.Add(Record(86, bytes.ToArray()));   // EMR_POLYGON16
             }
             records.Add(Record(14, 0, 16, 20));   // EMR_EOF
             int size = 88 + records.Sum(r => r.Length);
@@ -188,7 +189,7 @@ namespace BatchService.Framework.Utility
                 {
                     writer.Write(value);
                 }
-                writer.Write((short)2);
+                writer.Write((short)3);
                 writer.Write((short)0);
                 foreach (var value in new[] { 0, 0, 0, width, height, (int)_widthMm, (int)_heightMm })
                 {
@@ -197,6 +198,17 @@ namespace BatchService.Framework.Utility
                 records.ForEach(writer.Write);
                 return stream.ToArray();
             }
+        }
+
+        private static double Area(PointF[] polygon)
+        {
+            double area = 0;
+            for (int i = 0; i < polygon.Length; i++)
+            {
+                var next = polygon[(i + 1) % polygon.Length];
+                area += polygon[i].X * next.Y - next.X * polygon[i].Y;
+            }
+            return area / 2;
         }
 
         private static byte[] Record(int type, params int[] values)

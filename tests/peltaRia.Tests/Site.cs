@@ -1,9 +1,16 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.SessionState;
 using PalGain.Core;
+using peltaRia.Data.Domain.Account;
+using peltaRia.Data.Domain.Backstage;
+using peltaRia.Service.Account;
+using peltaRia.Service.QC;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,6 +23,16 @@ namespace peltaRia.Tests
     /// </summary>
     public static class Site
     {
+        static Site()
+        {
+            // Mono's HttpCookie reads the web configuration, which needs the application's paths.
+            var domain = AppDomain.CurrentDomain;
+            domain.SetData(".appPath", domain.BaseDirectory);
+            domain.SetData(".appVPath", "/");
+            domain.SetData(".appDomain", "*");
+            domain.SetData(".appId", "peltaRia.Tests");
+        }
+
         public static void Start()
         {
             MvcApplication.RegisterEngine("InMemory");
@@ -49,6 +66,38 @@ namespace peltaRia.Tests
             var controller = Resolve<T>();
             controller.ControllerContext = new ControllerContext(new HttpContextWrapper(HttpContext.Current), new RouteData(), controller);
             return controller;
+        }
+
+        /// <summary>
+        /// A lab as the back office stores it, approved (State 1) unless told otherwise.
+        /// </summary>
+        public static UserRequestInfo Lab(string code, int state = 1)
+        {
+            var lab = new UserRequestInfo { CompanyName = code + "医院", LabName = "输血科", LabCode = code, LabLoginName = code, LabPassword = "123456",
+                ManagerName = "张三", ManagerEmail = code + "@lab.test", OperatorEmail = code + ".op@lab.test", ProjectId = 1, State = state,
+                RequestTime = DateTime.Now, UpdateTime = DateTime.Now };
+            Resolve<AccountService>().InsertUserRequestInfo(lab);
+            return lab;
+        }
+
+        /// <summary>
+        /// A round with a registration (project 1) for each lab.
+        /// </summary>
+        public static QCDistribution Round(string distNo, params UserRequestInfo[] labs)
+        {
+            var qc = Resolve<QCService>();
+            var round = new QCDistribution { DistNo = distNo, IssuedDate = DateTime.Today, CloseDate = DateTime.Today.AddDays(30) };
+            qc.SaveQcDistribution(round);
+            foreach (var lab in labs)
+            {
+                qc.SaveQcDistributionRegister(new QCDistributionRegisterInfo { QCDistributionId = round.Id, LabId = lab.Id, ProjectId = 1, ModifyTime = DateTime.Now });
+            }
+            return round;
+        }
+
+        public static List<EmileInfo> Queued()
+        {
+            return Resolve<AccountService>().GetUnSentEmails().ToList();
         }
 
         public static object Json(ActionResult result)

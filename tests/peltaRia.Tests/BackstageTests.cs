@@ -1,0 +1,185 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using peltaRia.Controllers;
+using peltaRia.Data.Domain.Account;
+using peltaRia.Data.Domain.Backstage;
+using peltaRia.Models;
+using peltaRia.Models.Backstage;
+using peltaRia.Service.Account;
+using peltaRia.Service.QC;
+using Xunit;
+
+namespace peltaRia.Tests
+{
+    public class BackstageTests
+    {
+        public BackstageTests()
+        {
+            Site.Start();
+        }
+
+        private static string ValidateCode()
+        {
+            Site.Controller<AccountController>().GetValidateCode();
+            return HttpContext.Current.Session["ValidateCode"].ToString();
+        }
+
+        [Fact]
+        public void The_seed_administrator_logs_in_with_the_code_and_is_refused_a_wrong_code()
+        {
+            var code = ValidateCode();
+            var backstage = Site.Controller<BackstageController>();
+            Assert.Equal("yzm", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "admin123", Remark = "????" })));
+            Assert.Equal("无效的用户名密码!", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "wrong", Remark = code })));
+            Assert.Equal("ok", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "admin123", Remark = code })));
+            Assert.Equal("1", HttpContext.Current.Response.Cookies["login_admin"].Value);
+        }
+
+        [Fact]
+        public void An_approved_lab_logs_in_and_an_unapproved_one_does_not()
+        {
+            var lab = Site.Lab("QC7");
+            Site.Lab("QC8", state: 0);
+            var code = ValidateCode();
+            var home = Site.Controller<HomeController>();
+            Assert.IsType<ViewResult>(home.Login(new HomePageViewModel { RequestInfo = new UserRequestInfo { LabLoginName = "QC8", LabPassword = "123456" } }, code));
+            Assert.IsType<ViewResult>(home.Login(new HomePageViewModel { RequestInfo = new UserRequestInfo { LabLoginName = "QC7", LabPassword = "123456" } }, "????"));
+            var result = home.Login(new HomePageViewModel { RequestInfo = new UserRequestInfo { LabLoginName = "QC7", LabPassword = "123456" } }, code);
+            Assert.Equal("~/UserUI/Index", ((RedirectResult)result).Url);
+            Assert.Equal(lab.Id.ToString(), HttpContext.Current.Response.Cookies["login_user"].Value);
+        }
+
+        [Fact]
+        public void An_application_shows_in_the_new_applications_and_approval_mails_the_lab_its_password()
+        {
+            Site.Controller<AccountController>().UserRequest(new UserRequestInfo { CompanyName = "市中心医院", LabName = "输血科", ManagerEmail = "m@lab.test", ProjectId = 1 });
+            var backstage = Site.Controller<BackstageController>();
+            var list = (UserRequestViewModel1)((ViewResult)backstage.Index(null, "0", null, null)).Model;
+            var application = list.UserRequestInfoList.Single(p => p.CompanyName == "市中心医院");
+            Assert.Equal(0, application.State);
+
+            var form = (LabViewModel)((ViewResult)backstage.AddLab(application.Id.ToString(), null)).Model;
+            var entity = UserRequestInfoModel.FromEntity(form.Labinfo);
+            var approved = (UserRequestInfo)Site.Json(backstage.SubmitLab(entity));
+
+            var stored = Site.Resolve<AccountService>().UserRequestInfo(application.Id);
+            Assert.Equal(1, stored.State);
+            Assert.Equal("QC1", stored.LabCode);
+            Assert.Matches("^[0-8]{6}$", stored.LabPassword);
+            var mail = Site.Queued().Single();
+            Assert.Equal(12, mail.Type);
+            Assert.Equal("m@lab.test", mail.EmileName);
+            Assert.Contains(stored.LabPassword, mail.Boody);
+            Assert.Empty(((UserRequestViewModel1)((ViewResult)backstage.Index(null, "0", null, null)).Model).UserRequestInfoList);
+        }
+
+        [Fact]
+        public void A_round_with_two_registrations_is_deleted_with_them()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
+            var result = (QCDistributionPageViewModel)Site.Json(Site.Controller<BackstageController>().deleteDistribution(new QCDistributionInfoViewModel { Id = round.Id, DistNo = round.DistNo }));
+            Assert.Empty(result.QCDistributions);
+            Assert.Empty(Site.Resolve<QCService>().GetQcDistributionRegisters());
+        }
+
+        [Fact]
+        public void Rounds_are_saved_and_labs_registered_from_the_lab_list()
+        {
+            var lab = Site.Lab("QC1");
+            var backstage = Site.Controller<BackstageController>();
+            var page = (QCDistributionPageViewModel)Site.Json(backstage.SaveDistribution(new QCDistributionPageViewModel
+            {
+                QCDistributions = new[] { new QCDistributionInfoViewModel { DistNo = "2017-1", IssuedDate = new DateTime(2017, 3, 1) } }.ToList()
+            }));
+            var round = page.QCDistributions.Single();
+
+            var labs = (QCDistributionInfoViewModel)Site.Json(backstage.GetLabList(round.Id, 1));
+            var row = labs.LabList.Single();
+            Assert.False(row.IsSelected);
+            row.IsSelected = true;
+            labs.DistNo = round.DistNo;
+            backstage.SaveLabList(labs);
+
+            var registration = Site.Resolve<QCService>().GetQcDistributionRegisters().Single();
+            Assert.Equal(lab.Id, registration.LabId);
+            Assert.Equal(round.Id, registration.QCDistributionId);
+            Assert.True(((QCDistributionInfoViewModel)Site.Json(backstage.GetLabList(round.Id, 1))).LabList.Single().IsSelected);
+        }
+
+        [Fact]
+        public void The_fee_and_the_parcel_are_confirmed_and_mailed_to_the_lab()
+        {
+            var lab = Site.Lab("QC1");
+            var round = Site.Round("2017-1", lab);
+            var backstage = Site.Controller<BackstageController>();
+            backstage.ConfigrmFee(new QCDistributionRegisterInfoViewModel { LabCode = "QC1", QCDistributionId = round.Id, LetterNo = "L001", ChargeRemark = "paid" });
+            backstage.ConfigrmEMS(new QCDistributionRegisterInfoViewModel { LabCode = "QC1", QCDistributionId = round.Id, EMSNo = "EMS123", IsSendEmail = true });
+
+            var registration = Site.Resolve<QCService>().GetQcDistributionRegisters().Single();
+            Assert.True(registration.IsCharged && registration.IsSendEMS);
+            Assert.Equal("L001", registration.LetterNo);
+            Assert.Equal(new[] { 14, 13 }, Site.Queued().Select(p => p.Type));
+            Assert.Contains("EMS123", Site.Queued().Last().Boody);
+        }
+
+        [Fact]
+        public void Labs_of_an_earlier_round_are_imported_into_another()
+        {
+            var round1 = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
+            var round2 = Site.Round("2017-2", Site.Lab("QC3"));
+            Site.Controller<BackstageController>().ImportLabs(round1.Id, round2.Id);
+            var labs = Site.Resolve<QCService>().GetId(round2.Id).QCDistributionRegisters.Select(p => p.LabInfo.LabCode).OrderBy(p => p);
+            Assert.Equal(new[] { "QC1", "QC2" }, labs);
+        }
+
+        [Fact]
+        public void Approvals_are_saved_and_imported_from_another_round()
+        {
+            var round1 = Site.Round("2017-1");
+            var round2 = Site.Round("2017-2");
+            var backstage = Site.Controller<BackstageController>();
+            backstage.SaveApprovalDetail(new ApprovalDetailsPageViewModel
+            {
+                qcDistributionId = round1.Id,
+                Approvals = new[] { new ApprovalInfoViewModel { FieldName = "11", FieldPatient = "1", Score = 2 } }.ToList()
+            });
+            var imported = (ApprovalDetailsPageViewModel)Site.Json(backstage.ImportApprovals(round2.Id, round1.Id));
+            Assert.Equal(2, imported.Approvals.Single().Score);
+            Assert.Equal(2, Site.Resolve<QCService>().GetApprovals().Count());
+        }
+
+        [Fact]
+        public void A_notice_is_created_and_listed_for_the_home_page()
+        {
+            var backstage = Site.Controller<BackstageController>();
+            Assert.Equal("2", Site.Json(backstage.UpdeteMenus(new Menus { Name = "通知", Title = "2017年第一次质评", Contents = "三月发放" })));
+            var notices = (MenusViewModel)Site.Json(backstage.GetNoticeinfo());
+            Assert.Equal("2017年第一次质评", notices.MenusList.Single().Title);
+        }
+
+        [Fact]
+        public void A_mass_mail_is_queued_for_each_lab_of_the_round()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
+            Site.Lab("QC3");
+            var template = Site.Resolve<AccountService>().MenusId(18);
+            Site.Controller<BackstageController>().SeveEmileMass(new EmileMassViewModel { QCId = round.Id, Menus = template });
+            Assert.Equal(new[] { "QC1@lab.test", "QC2@lab.test" }, Site.Queued().Select(p => p.EmileName).OrderBy(p => p));
+        }
+
+        [Fact]
+        public void A_lab_application_is_merged_into_an_existing_lab()
+        {
+            var existing = Site.Lab("QC1");
+            var application = Site.Lab(null, state: 0);
+            var model = UserRequestInfoModel.FromEntity(application);
+            model.ManagerEmail = "new@lab.test";
+            Site.Controller<BackstageController>().ConfirmLabInfo(existing.Id, model);
+            var accounts = Site.Resolve<AccountService>();
+            Assert.Equal("new@lab.test", accounts.UserRequestInfo(existing.Id).ManagerEmail);
+            Assert.Null(accounts.UserRequestInfo(application.Id));
+        }
+    }
+}
