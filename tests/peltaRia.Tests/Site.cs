@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.SessionState;
@@ -39,6 +40,31 @@ namespace peltaRia.Tests
             Request();
         }
 
+        private static Worker worker;
+
+        /// <summary>
+        /// The bytes the current request sent as its response body.
+        /// </summary>
+        public static byte[] Body()
+        {
+            HttpContext.Current.Response.Flush();
+            return worker.Body.ToArray();
+        }
+
+        private class Worker : SimpleWorkerRequest
+        {
+            public readonly MemoryStream Body = new MemoryStream();
+
+            public Worker() : base("Home/Index", "", new StringWriter())
+            {
+            }
+
+            public override void SendResponseFromMemory(byte[] data, int length)
+            {
+                Body.Write(data, 0, length);
+            }
+        }
+
         public static T Resolve<T>()
         {
             return PalGainEngine.Instance.Resolve<T>();
@@ -46,7 +72,8 @@ namespace peltaRia.Tests
 
         public static HttpContext Request(string labId = null, string adminId = null)
         {
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1:8080/", ""), new HttpResponse(new StringWriter()));
+            worker = new Worker();
+            var context = new HttpContext(worker);
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             if (labId != null)
