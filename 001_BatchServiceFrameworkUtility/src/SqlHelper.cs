@@ -58,7 +58,9 @@ namespace BatchService.Framework.Utility
             using (var connection = Open(connectionString))
             using (var command = CreateCommand(connection, commandType, commandText))
             {
-                return command.ExecuteScalar();
+                var value = command.ExecuteScalar();
+                // COUNT(*) is an int on SQL Server; MySQL-family providers return a long.
+                return value is long && (long)value >= int.MinValue && (long)value <= int.MaxValue ? (object)(int)(long)value : value;
             }
         }
     }

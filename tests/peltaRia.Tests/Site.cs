@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
 using System.Linq;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -26,12 +29,18 @@ namespace peltaRia.Tests
     {
         static Site()
         {
-            // Mono's HttpCookie reads the web configuration, which needs the application's paths.
+            // Mono's HttpCookie reads the web configuration, which needs the application's paths;
+            // reading it takes over ConfigurationManager, which keeps the test's settings here.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            ConfigurationManager.AppSettings.Get(0);
+            var settings = configSystem.GetValue(null);
             var domain = AppDomain.CurrentDomain;
             domain.SetData(".appPath", domain.BaseDirectory);
             domain.SetData(".appVPath", "/");
             domain.SetData(".appDomain", "*");
             domain.SetData(".appId", "peltaRia.Tests");
+            WebConfigurationManager.GetSection("system.web/httpCookies");
+            configSystem.SetValue(null, settings);
         }
 
         public static void Start()
