@@ -326,7 +326,7 @@ namespace GemBox.Spreadsheet
         internal const string FamilyName = "Sheet";
         private static readonly string[] Candidates =
         {
-            "/usr/share/fonts/truetype/droid/DroidSansFallbackFull.ttf",
+            "/usr/share/fonts/truetype/arphic-gbsn00lp/gbsn00lp.ttf",
             "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf"
         };
 

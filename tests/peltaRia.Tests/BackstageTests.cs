@@ -181,5 +181,43 @@ namespace peltaRia.Tests
             Assert.Equal("new@lab.test", accounts.UserRequestInfo(existing.Id).ManagerEmail);
             Assert.Null(accounts.UserRequestInfo(application.Id));
         }
+
+        [Fact]
+        public void All_answers_of_a_round_are_submitted_and_one_is_sent_back()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
+            var backstage = Site.Controller<BackstageController>();
+            var page = (ShowPageViewModel)Site.Json(backstage.DoSubmitAll(round.Id));
+            Assert.All(page.RegList, p => Assert.True(p.IsSubmit));
+            Assert.True(Site.Resolve<QCService>().GetId(round.Id).IsAllSubmit);
+
+            var sheet = ((ShowPageViewModel)Site.Json(backstage.GetPaperContent(round.Id, page.RegList[0].LabId))).RegInfo;
+            sheet.IsSubmit = false;
+            backstage.SwitchSubmitState(sheet);
+            var found = (ShowPageViewModel)Site.Json(backstage.AnswerListSearch(round.Id, 1, "LabCode", "QC1"));
+            Assert.False(found.RegList.Single().IsSubmit);
+        }
+
+        [Fact]
+        public void A_lab_password_is_reset_and_mailed()
+        {
+            var lab = Site.Lab("QC1");
+            Site.Controller<BackstageController>().UpdatePassword(UserRequestInfoModel.FromEntity(UserRequestInfoModel.FromEntity(lab)));
+            var password = Site.Resolve<AccountService>().UserRequestInfo(lab.Id).LabPassword;
+            Assert.NotEqual("123456", password);
+            var mail = Site.Queued().Single();
+            Assert.Equal(17, mail.Type);
+            Assert.Contains(password, mail.Boody);
+        }
+
+        [Fact]
+        public void Selected_labs_are_deleted()
+        {
+            var lab1 = Site.Lab("QC1");
+            var lab2 = Site.Lab("QC2");
+            var lab3 = Site.Lab("QC3");
+            Site.Controller<BackstageController>().DeleteLabs(lab1.Id + "," + lab3.Id);
+            Assert.Equal(new[] { lab2.Id }, Site.Resolve<AccountService>().GetAllUserRequestInfoQueryable().Select(p => p.Id));
+        }
     }
 }
