@@ -219,5 +219,21 @@ namespace peltaRia.Tests
             Site.Controller<BackstageController>().DeleteLabs(lab1.Id + "," + lab3.Id);
             Assert.Equal(new[] { lab2.Id }, Site.Resolve<AccountService>().GetAllUserRequestInfoQueryable().Select(p => p.Id));
         }
+
+        [Fact]
+        public void A_print_template_file_is_uploaded_and_downloaded()
+        {
+            var template = new Menus { Name = "信封", Category = "3" };
+            Site.Resolve<AccountService>().InsertMenu(template);
+            var body = "--X\r\nContent-Disposition: form-data; name=\"txt_file\"; filename=\"envelope.doc\"\r\nContent-Type: application/msword\r\n\r\nENVELOPE\r\n--X--\r\n";
+            Site.Request(contentType: "multipart/form-data; boundary=X", body: System.Text.Encoding.ASCII.GetBytes(body));
+            System.IO.Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/files"));
+            Site.Controller<BackstageController>().FileUpload(template.Id.ToString());
+            Assert.Equal("timp" + template.Id + ".doc", Site.Resolve<AccountService>().MenusId(template.Id).Contents);
+
+            Site.Request();
+            try { Site.Controller<BackstageController>().DownloadFile(template.Contents); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+            Assert.Equal("ENVELOPE", System.Text.Encoding.ASCII.GetString(Site.Body()));
+        }
     }
 }

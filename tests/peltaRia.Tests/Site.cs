@@ -63,14 +63,46 @@ namespace peltaRia.Tests
         private class Worker : SimpleWorkerRequest
         {
             public readonly MemoryStream Body = new MemoryStream();
+            private readonly string contentType;
+            private readonly byte[] requestBody;
 
-            public Worker() : base("Home/Index", "", new StringWriter())
+            public Worker(string contentType, byte[] requestBody) : base("Home/Index", "", new StringWriter())
             {
+                this.contentType = contentType;
+                this.requestBody = requestBody;
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return requestBody == null ? "GET" : "POST";
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (requestBody != null && index == HeaderContentType) return contentType;
+                if (requestBody != null && index == HeaderContentLength) return requestBody.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override byte[] GetPreloadedEntityBody()
+            {
+                return requestBody;
+            }
+
+            public override bool IsEntireEntityBodyIsPreloaded()
+            {
+                return requestBody != null;
             }
 
             public override void SendResponseFromMemory(byte[] data, int length)
             {
                 Body.Write(data, 0, length);
+            }
+
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                var data = File.ReadAllBytes(filename);
+                Body.Write(data, (int)offset, length < 0 ? data.Length - (int)offset : (int)length);
             }
         }
 
@@ -79,9 +111,9 @@ namespace peltaRia.Tests
             return PalGainEngine.Instance.Resolve<T>();
         }
 
-        public static HttpContext Request(string labId = null, string adminId = null)
+        public static HttpContext Request(string labId = null, string adminId = null, string contentType = null, byte[] body = null)
         {
-            worker = new Worker();
+            worker = new Worker(contentType, body);
             var context = new HttpContext(worker);
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
