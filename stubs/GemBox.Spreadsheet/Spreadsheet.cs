@@ -36,6 +36,7 @@ namespace GemBox.Spreadsheet
         private const int FreeRowLimit = 150;
         private const int FreeSheetLimit = 5;
         private IWorkbook _workbook;
+        private readonly Dictionary<string, ExcelWorksheet> _worksheets = new Dictionary<string, ExcelWorksheet>();
 
         public ExcelFile()
         {
@@ -48,7 +49,7 @@ namespace GemBox.Spreadsheet
 
         public ExcelWorksheetCollection Worksheets
         {
-            get { return new ExcelWorksheetCollection(_workbook); }
+            get { return new ExcelWorksheetCollection(_workbook, _worksheets); }
         }
 
         public static ExcelFile Load(Stream stream, LoadOptions options)
@@ -88,38 +89,41 @@ namespace GemBox.Spreadsheet
     public class ExcelWorksheetCollection
     {
         private readonly IWorkbook _workbook;
+        private readonly Dictionary<string, ExcelWorksheet> _worksheets;
 
-        internal ExcelWorksheetCollection(IWorkbook workbook)
+        internal ExcelWorksheetCollection(IWorkbook workbook, Dictionary<string, ExcelWorksheet> worksheets)
         {
             _workbook = workbook;
+            _worksheets = worksheets;
         }
 
+        /// <summary>
+        /// The same worksheet each time, so that its print options stay set.
+        /// </summary>
         public ExcelWorksheet this[string name]
         {
             get
             {
-                var sheet = _workbook.GetSheet(name);
-                return sheet == null ? null : new ExcelWorksheet(sheet);
+                ExcelWorksheet worksheet;
+                if (!_worksheets.TryGetValue(name, out worksheet))
+                {
+                    var sheet = _workbook.GetSheet(name);
+                    worksheet = sheet == null ? null : new ExcelWorksheet(sheet);
+                    _worksheets[name] = worksheet;
+                }
+                return worksheet;
             }
         }
     }
 
     public class ExcelWorksheet
     {
-        private static readonly Dictionary<ISheet, PrintOptions> _printOptions = new Dictionary<ISheet, PrintOptions>();
         internal readonly ISheet Sheet;
 
         internal ExcelWorksheet(ISheet sheet)
         {
             Sheet = sheet;
-            lock (_printOptions)
-            {
-                if (!_printOptions.ContainsKey(sheet))
-                {
-                    _printOptions[sheet] = new PrintOptions();
-                }
-                PrintOptions = _printOptions[sheet];
-            }
+            PrintOptions = new PrintOptions();
         }
 
         public CellRange Cells
