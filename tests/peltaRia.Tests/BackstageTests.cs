@@ -175,11 +175,23 @@ namespace peltaRia.Tests
             var existing = Site.Lab("QC1");
             var application = Site.Lab(null, state: 0);
             var model = UserRequestInfoModel.FromEntity(application);
+            model.CompanyName = "市第一人民医院";
             model.ManagerEmail = "new@lab.test";
-            Site.Controller<BackstageController>().ConfirmLabInfo(existing.Id, model);
+            var answer = (LabViewModel)Site.Json(Site.Controller<BackstageController>().ConfirmLabInfo(existing.Id, model));
+            Assert.Equal(existing.Id, answer.Labinfo.Id);
             var accounts = Site.Resolve<AccountService>();
             Assert.Equal("new@lab.test", accounts.UserRequestInfo(existing.Id).ManagerEmail);
             Assert.Null(accounts.UserRequestInfo(application.Id));
+        }
+
+        [Fact]
+        public void Checking_a_lab_opens_its_review_page()
+        {
+            var lab = Site.Lab(null, state: 0);
+            var backstage = Site.Controller<BackstageController>();
+            var redirect = (RedirectToRouteResult)backstage.CheckLab(lab.Id.ToString(), lab.CompanyName);
+            var page = (ViewResult)backstage.AddLab((string)redirect.RouteValues["LabId"], (string)redirect.RouteValues["state"]);
+            Assert.Equal(lab.Id, ((LabViewModel)page.Model).Labinfo.Id);
         }
 
         [Fact]

@@ -955,7 +955,7 @@ namespace peltaRia.Controllers
         {
             var targetLabInfo = ClassValueCopier.Mapper<UserRequestInfo, UserRequestInfoModel>(targetLab);
             this.m_AccountService.ConfirmLabInfo(oriLabId, targetLabInfo);
-            LabViewModel model = new LabViewModel().Init(targetLab.Id);
+            LabViewModel model = new LabViewModel().Init(oriLabId);
             return Json(model);
         }
 
@@ -1014,7 +1014,7 @@ namespace peltaRia.Controllers
             {
                 model.LabId = int.Parse(Id);
             }
-            return RedirectToRoute(new { controller = "Backstage", action = "AddLab", state = Id });
+            return RedirectToRoute(new { controller = "Backstage", action = "AddLab", LabId = Id, state = Id });
         }
 
         [AdminLogin]
