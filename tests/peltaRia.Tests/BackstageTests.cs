@@ -233,6 +233,18 @@ namespace peltaRia.Tests
         }
 
         [Fact]
+        public void An_edited_site_page_is_listed_with_its_new_title()
+        {
+            var page = new Menus { Name = "联系我们", Title = "联系方式", Category = "1", Time = DateTime.Today };
+            Site.Resolve<AccountService>().InsertMenu(page);
+            var backstage = Site.Controller<BackstageController>();
+            var form = (Menus)((ViewResult)backstage.ViewDetailed(page.Id.ToString())).Model;
+            backstage.UpdeteMenus(new Menus { Id = form.Id, Category = form.Category, Name = form.Name, Title = "联系方式（新）", Contents = "电话" });
+            var list = (MenusViewModel)((ViewResult)backstage.ViewAdmin()).Model;
+            Assert.Equal("联系方式（新）", list.MenusList.Single(p => p.Id == page.Id).Title);
+        }
+
+        [Fact]
         public void A_print_template_file_is_uploaded_and_downloaded()
         {
             var template = new Menus { Name = "信封", Category = "3" };
