@@ -106,6 +106,9 @@ namespace peltaRia.Tests
             Assert.Equal(lab.Id, registration.LabId);
             Assert.Equal(round.Id, registration.QCDistributionId);
             Assert.True(((QCDistributionInfoViewModel)Site.Json(backstage.GetLabList(round.Id, 1))).LabList.Single().IsSelected);
+
+            backstage.deleteDistributionRegisterInfo(new UserRequestViewModel { QCDistributionRegisterId = registration.Id });
+            Assert.False(((QCDistributionInfoViewModel)Site.Json(backstage.GetLabList(round.Id, 1))).LabList.Single().IsSelected);
         }
 
         [Fact]
@@ -148,6 +151,9 @@ namespace peltaRia.Tests
             var imported = (ApprovalDetailsPageViewModel)Site.Json(backstage.ImportApprovals(round2.Id, round1.Id));
             Assert.Equal(2, imported.Approvals.Single().Score);
             Assert.Equal(2, Site.Resolve<QCService>().GetApprovals().Count());
+
+            backstage.DeleteApprovalDetail(imported.Approvals.Single());
+            Assert.Equal(round1.Id, Site.Resolve<QCService>().GetApprovals().Single().QCDistributionID);
         }
 
         [Fact]
@@ -157,6 +163,9 @@ namespace peltaRia.Tests
             Assert.Equal("2", Site.Json(backstage.UpdeteMenus(new Menus { Name = "通知", Title = "2017年第一次质评", Contents = "三月发放" })));
             var notices = (MenusViewModel)Site.Json(backstage.GetNoticeinfo());
             Assert.Equal("2017年第一次质评", notices.MenusList.Single().Title);
+
+            backstage.DeletenNotice(notices.MenusList.Single().Id.ToString());
+            Assert.Empty(((MenusViewModel)Site.Json(backstage.GetNoticeinfo())).MenusList);
         }
 
         [Fact]
@@ -258,6 +267,77 @@ namespace peltaRia.Tests
             Site.Request();
             try { Site.Controller<BackstageController>().DownloadFile(template.Contents); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
             Assert.Equal("ENVELOPE", System.Text.Encoding.ASCII.GetString(Site.Body()));
+        }
+
+        [Fact]
+        public void The_administrator_password_is_changed_and_only_the_new_one_logs_in()
+        {
+            var backstage = Site.Controller<BackstageController>();
+            Assert.Equal("ok", Site.Json(backstage.UpdatePwd(new UserInfo { Id = 1, Password = "new456" })));
+            var code = ValidateCode();
+            Assert.Equal("无效的用户名密码!", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "admin123", Remark = code })));
+            Assert.Equal("ok", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "new456", Remark = code })));
+        }
+
+        [Fact]
+        public void The_review_page_finds_labs_by_part_of_the_company_name_and_steps_through_the_approved_labs()
+        {
+            Site.Lab("QC1");
+            Site.Lab("QC2");
+            Site.Lab("QC3");
+            var backstage = Site.Controller<BackstageController>();
+            var found = (LabViewModel)Site.Json(backstage.GetSimilarLab("qc2"));
+            Assert.Equal("QC2", found.SimliarLabList.Single().LabCode);
+
+            Assert.Equal("QC1", ((UserRequestInfoModel)Site.Json(backstage.SetpLab("QC2", "shang"))).LabCode);
+            Assert.Equal("QC3", ((UserRequestInfoModel)Site.Json(backstage.SetpLab("QC2", "xia"))).LabCode);
+            Assert.Null(((UserRequestInfoModel)Site.Json(backstage.SetpLab("QC3", "xia"))).LabCode);
+        }
+
+        [Fact]
+        public void A_round_s_lab_list_is_searched_by_code()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC1"));
+            Site.Lab("QC2");
+            var page = (QCDistributionPageViewModel)Site.Json(Site.Controller<BackstageController>().QCDistributionLabs(round.Id, "qc2"));
+            var row = page.CurrentQCDistribution.LabList.Single();
+            Assert.Equal("QC2", row.LabCode);
+            Assert.False(row.IsSelected);
+        }
+
+        [Fact]
+        public void A_template_mail_is_queued_for_the_labs_of_a_round_and_project_or_for_one_registration()
+        {
+            var lab2 = Site.Lab("QC2");
+            var round = Site.Round("2017-1", Site.Lab("QC1"), lab2);
+            var qc = Site.Resolve<QCService>();
+            var registration = qc.GetQcDistributionRegisters().Single(p => p.LabId == lab2.Id);
+            registration.ProjectId = 2;
+            qc.SaveQcDistributionRegister(registration);
+            var backstage = Site.Controller<BackstageController>();
+            Assert.Equal("OK", Site.Json(backstage.DosendBatchEmail(18, round.Id, 2)));
+            Assert.Equal(new[] { "QC2@lab.test" }, Site.Queued().Select(p => p.EmileName));
+            Assert.Equal("nolab", Site.Json(backstage.DosendBatchEmail(18, Site.Round("2017-2").Id, 0)));
+
+            Assert.Equal("OK", Site.Json(backstage.SendEmail(13, qc.GetQcDistributionRegisters().Single(p => p.LabId != lab2.Id).Id)));
+            var mail = Site.Queued().Last();
+            Assert.Equal(13, mail.Type);
+            Assert.Equal("QC1@lab.test", mail.EmileName);
+        }
+
+        [Fact]
+        public void Lab_information_and_EMS_mails_are_filled_from_the_lab_and_the_round()
+        {
+            var lab = Site.Lab("QC1");
+            var round = Site.Round("2017-1", lab);
+            var backstage = Site.Controller<BackstageController>();
+            backstage.SeveEmile(lab);
+            backstage.sendEMSEmail(lab.Id, round.Id);
+            var mails = Site.Queued();
+            Assert.All(mails, p => Assert.Equal("QC1@lab.test", p.EmileName));
+            Assert.Contains("QC1医院", mails[0].Boody);
+            Assert.Contains("质评2017-1已发放", mails[1].Boody);
+            Assert.Contains("登录名QC1", mails[1].Boody);
         }
     }
 }

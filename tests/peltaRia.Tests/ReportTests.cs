@@ -9,6 +9,7 @@ using NPOI.HSSF.UserModel;
 using peltaRia.Controllers;
 using peltaRia.Data.Domain.Backstage;
 using peltaRia.Models.Backstage;
+using peltaRia.Service.Account;
 using peltaRia.Service.QC;
 using Xunit;
 
@@ -110,6 +111,68 @@ namespace peltaRia.Tests
             Assert.Equal("实验室编号", sheet.GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal(2, sheet.LastRowNum);
             Assert.Equal("QC2医院", sheet.GetRow(2).GetCell(2).StringCellValue);
+
+            var accounts = Site.Resolve<AccountService>();
+            var earlier = accounts.GetUserRequestInfo().Single(p => p.LabCode == "QC2");
+            earlier.UpdateTime = new DateTime(2016, 5, 1);
+            accounts.UpdateUserRequestInfo(earlier);
+            Site.Request();
+            Site.Controller<BackstageController>().LabExcelDate(DateTime.Today, DateTime.Now.AddDays(1));
+            sheet = Sheet();
+            Assert.Equal(1, sheet.LastRowNum);
+            Assert.Equal("QC1", sheet.GetRow(1).GetCell(0).StringCellValue);
+        }
+
+        private static NPOI.SS.UserModel.ISheet Sheet()
+        {
+            return new HSSFWorkbook(new MemoryStream(Site.Body())).GetSheetAt(0);
+        }
+
+        [Fact]
+        public void The_statistics_count_the_ticked_and_empty_answers_of_the_submitted_sheets()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"), Site.Lab("QC3"));
+            var backstage = Site.Controller<BackstageController>();
+            var sheets = Site.Resolve<QCService>().GetQcDistributionRegisters().OrderBy(p => p.Id).ToList().Select(QCDistributionRegisterInfoViewModel.FromEntity).ToList();
+            for (int i = 0; i < 3; i++)
+            {
+                sheets[i].AnswerInfo.Part1 = new AnswerInfoViewModel.Part1Class { CB3_11 = i == 1 ? null : "on" };
+                sheets[i].AnswerInfo.Part2 = new AnswerInfoViewModel.Part2Class { CB5_11 = "on" };
+                sheets[i].IsSubmit = i < 2;
+                backstage.saveAnswerInfo(sheets[i]);
+            }
+            backstage.downloadStat(round.Id);
+            var stat = Sheet();
+            Func<int, int, string> cell = (row, column) => stat.GetRow(row).GetCell(column).StringCellValue;
+            Assert.Equal(new[] { "满意", "1" }, new[] { cell(1, 0), cell(1, 1) });
+            Assert.Equal(new[] { "不满意", "1" }, new[] { cell(2, 0), cell(2, 1) });
+            Assert.Equal(new[] { "盐水试管", "2" }, new[] { cell(3, 0), cell(3, 10) });
+        }
+
+        [Fact]
+        public void The_labs_of_a_round_are_sent_as_xls_by_lab_code()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC2"), Site.Lab("QC1"));
+            Site.Round("2017-2", Site.Lab("QC3"));
+            Site.Controller<BackstageController>().OutputUnderTakenLabs(round.Id);
+            var sheet = Sheet();
+            Assert.Equal(2, sheet.LastRowNum);
+            Assert.Equal("QC1", sheet.GetRow(1).GetCell(0).StringCellValue);
+            Assert.Equal("QC2医院", sheet.GetRow(2).GetCell(2).StringCellValue);
+            Assert.Equal("QC2.op@lab.test", sheet.GetRow(2).GetCell(11).StringCellValue);
+        }
+
+        [Fact]
+        public void The_quality_details_hold_the_chosen_columns_and_the_lab_scores()
+        {
+            var registration = ScoredRegistration();
+            Site.Request();
+            Site.Controller<BackstageController>().Quality_Excel("{\"QCid\": " + registration.QCDistributionId + ", \"option1\": \"1\"}");
+            var sheet = Sheet();
+            Assert.Equal("1: 收到日期", sheet.GetRow(0).GetCell(20).StringCellValue);
+            Assert.Equal("实验室得分", sheet.GetRow(0).GetCell(21).StringCellValue);
+            Assert.Equal("QC1", sheet.GetRow(1).GetCell(0).StringCellValue);
+            Assert.StartsWith("ABO分:2,", sheet.GetRow(1).GetCell(21).StringCellValue);
         }
 
         [Fact]
