@@ -107,7 +107,7 @@ namespace peltaRia.Tests
             Site.Lab("QC2");
             Site.Lab("QC3", state: 0);
             Site.Controller<BackstageController>().LabExcel();
-            var sheet = new HSSFWorkbook(new MemoryStream(Site.Body())).GetSheetAt(0);
+            var sheet = Sheet();
             Assert.Equal("实验室编号", sheet.GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal(2, sheet.LastRowNum);
             Assert.Equal("QC2医院", sheet.GetRow(2).GetCell(2).StringCellValue);
