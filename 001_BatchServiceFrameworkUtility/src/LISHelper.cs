@@ -86,42 +86,41 @@ namespace BatchService.Framework.Utility
 
         public string GetAlarmTestItem(string lisconnString, string sampleDate, string instrument, string sampleno, string itemCode)
         {
-            string sql = string.Format("SELECT a.* FROM TB_REPORTLIMIT a WHERE a.sample_date='{0}' and a.instrument='{1}' and a.sample_no='{2}' and a.item_code='{3}'"
-                                           , sampleDate, instrument, sampleno, itemCode);
-            DataSet ds = SqlHelper.ExecuteDataset(lisconnString, CommandType.Text, sql);
+            string sql = "SELECT a.* FROM TB_REPORTLIMIT a WHERE a.sample_date=@p0 and a.instrument=@p1 and a.sample_no=@p2 and a.item_code=@p3";
+            DataSet ds = SqlHelper.ExecuteDataset(lisconnString, CommandType.Text, sql, sampleDate, instrument, sampleno, itemCode);
             return JsonConvert.SerializeObject(ds.Tables[0], new Newtonsoft.Json.Converters.DataTableConverter());
         }
 
         //读取历史检验数据用于检验规则运算
         public string GetAlarmSamplesBySampleDate(string lisConnString, string sampleDate, string sendflag)
         {
-            string sql = string.Format("SELECT a.*,b.FIRST_VALIDATE_DATE,b.PATIENT_TYPE,b.VALIDATE_DOCTOR,rtrim(c.code_info) as 'dept' FROM TB_REPORTLIMIT a " +
+            string sql = "SELECT a.*,b.FIRST_VALIDATE_DATE,b.PATIENT_TYPE,b.VALIDATE_DOCTOR,rtrim(c.code_info) as 'dept' FROM TB_REPORTLIMIT a " +
                 " left join tb_current_sample_info b on a.sample_date=b.sample_date and a.sample_no=b.sample_no and a.instrument=b.instrument " +
-                " left join tb_code_info c on b.department=c.code_name and code_kind='DP' WHERE a.sample_date>='{0}'", sampleDate);
+                " left join tb_code_info c on b.department=c.code_name and code_kind='DP' WHERE a.sample_date>=@p0";
             if (sendflag == null)
             {
                 sql += " and (a.sendflag is null or a.sendflag='9')";
             }
             else
             {
-                sql += string.Format(" and a.sendflag = '{0}'", sendflag);
+                sql += " and a.sendflag = @p1";
             }
             sql += " ORDER BY a.sample_date,a.instrument, a.sample_no,a.item_code";
-            DataSet ds = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql);
+            DataSet ds = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, sampleDate, sendflag);
             return JsonConvert.SerializeObject(ds.Tables[0], new Newtonsoft.Json.Converters.DataTableConverter());
         }
 
         public void UpdateAlarmSampleState(string lisConnString, string sampledate, string instrument, string sampleno, string sendflag)
         {
-            string sql = string.Format("update TB_REPORTLIMIT set sendflag='{0}' where sample_date='{1}' and instrument='{2}' and sample_no='{3}'",
-                                        sendflag, sampledate, instrument, sampleno);
-            SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql);
+            string sql = "update TB_REPORTLIMIT set sendflag=@p0 where sample_date=@p1 and instrument=@p2 and sample_no=@p3";
+            SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql, sendflag, sampledate, instrument, sampleno);
         }
 
         //返回字典信息
         public string GetDicInfo(string lisConnString, LISHelper.DicType dicType, JObject paraJson)
         {
             string sql = "";
+            string value = null;
             switch (dicType)
             {
                 case LISHelper.DicType.TB_OPERATOR:
@@ -134,17 +133,18 @@ namespace BatchService.Framework.Utility
                     }
                     else
                     {
-                        sql = string.Format(@"SELECT * FROM dbo.TB_INSTRUMENT_LIST where INSTRUMENT_CODE='{0}'",
-                                                            paraJson["Instrument"].ToString());
+                        sql = @"SELECT * FROM dbo.TB_INSTRUMENT_LIST where INSTRUMENT_CODE=@p0";
+                        value = paraJson["Instrument"].ToString();
                     }
                     break;
                 case LISHelper.DicType.TB_CODE_INFO:
-                    sql = string.Format("SELECT * FROM TB_CODE_INFO where CODE_KIND='{0}' order by CODE_NAME", StringHelper.GetString(paraJson["CODE_KIND"]));
+                    sql = "SELECT * FROM TB_CODE_INFO where CODE_KIND=@p0 order by CODE_NAME";
+                    value = StringHelper.GetString(paraJson["CODE_KIND"]);
                     break;
                 default:
                     break;
             }
-            DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql).Tables[0];
+            DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, value).Tables[0];
             if (table.Rows.Count == 0)
             {
                 return "";
@@ -161,57 +161,52 @@ namespace BatchService.Framework.Utility
             switch (queryActionType)
             {
                 case LISHelper.SampleQueryActionType.SampleInfo:
-                    sql = string.Format(@"SELECT * FROM TB_CURRENT_SAMPLE_INFO a " +
+                    sql = @"SELECT * FROM TB_CURRENT_SAMPLE_INFO a " +
                         " INNER JOIN TB_INSTRUMENT_LIST b ON a.INSTRUMENT=b.INSTRUMENT_CODE" +
-                        " WHERE a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' AND a.SAMPLE_NO='{2}'",
-                                                           sampleDate, instrument, sampleNo);
+                        " WHERE a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 AND a.SAMPLE_NO=@p2";
                     break;
                 case LISHelper.SampleQueryActionType.SampleInfoAndResultInfo:
-                    sql = string.Format(@"SELECT * FROM TB_CURRENT_SAMPLE_INFO a" +
+                    sql = @"SELECT * FROM TB_CURRENT_SAMPLE_INFO a" +
                         " INNER JOIN TB_CURRENT_ITEM_RESULT b " +
                         " ON a.SAMPLE_DATE=b.SAMPLE_DATE AND a.INSTRUMENT=b.INSTRUMENT AND a.SAMPLE_NO=b.SAMPLE_NO" +
-                        " WHERE a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' AND a.SAMPLE_NO='{2}'",
-                                                           sampleDate, instrument, sampleNo);
+                        " WHERE a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 AND a.SAMPLE_NO=@p2";
                     break;
 
                 case LISHelper.SampleQueryActionType.ResultInfo:
-                    sql = string.Format(@"SELECT * FROM TB_CURRENT_ITEM_RESULT a" +
-        " WHERE a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' AND a.SAMPLE_NO='{2}'",
-                                                           sampleDate, instrument, sampleNo);
+                    sql = @"SELECT * FROM TB_CURRENT_ITEM_RESULT a" +
+        " WHERE a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 AND a.SAMPLE_NO=@p2";
                     break;
                 case LISHelper.SampleQueryActionType.ValidatedResultInfo_TB_CURRENT_ITEM_RESULT:
-                    sql = string.Format(@"SELECT * FROM TB_CURRENT_SAMPLE_INFO a " +
+                    sql = @"SELECT * FROM TB_CURRENT_SAMPLE_INFO a " +
         " INNER JOIN TB_CURRENT_ITEM_RESULT b ON a.SAMPLE_DATE=b.SAMPLE_DATE" +
         " INNER JOIN TB_ITEM_PROPERTY c ON b.INSTRUMENT=c.INSTRUMENT and b.ITEM_CODE=c.ITEM_CODE " +
         " AND a.INSTRUMENT=b.INSTRUMENT AND a.SAMPLE_NO=b.SAMPLE_NO " +
-        " WHERE a.VALIDATE_FLAG='2' and a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' " +
-        " AND a.SAMPLE_NO='{2}' and c.print_type='1' order by c.REPORT_SEQ",
-                                                           sampleDate, instrument, sampleNo);
+        " WHERE a.VALIDATE_FLAG='2' and a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 " +
+        " AND a.SAMPLE_NO=@p2 and c.print_type='1' order by c.REPORT_SEQ";
                     break;
 
                 case LISHelper.SampleQueryActionType.ValidatedReulstInfo_TB_LABRESULT:
-                    sql = string.Format(@"SELECT b.*,c.IS_COUNT,c.FORMULA FROM TB_CURRENT_SAMPLE_INFO a " +
+                    sql = @"SELECT b.*,c.IS_COUNT,c.FORMULA FROM TB_CURRENT_SAMPLE_INFO a " +
         " INNER JOIN TB_LABRESULT b ON a.SAMPLE_DATE=b.SAMPLE_DATE " +
         " AND a.INSTRUMENT=b.INSTRUMENT AND a.SAMPLE_NO=b.SAMPLE_NO " +
         " INNER JOIN TB_ITEM_PROPERTY c on b.instrument=c.INSTRUMENT and b.item_no=c.ITEM_CODE " +
-        " WHERE left(a.instrument,3)<>'@#@' and a.VALIDATE_FLAG='2' and a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' " +
-        " AND a.SAMPLE_NO='{2}'",
-                                                           sampleDate, instrument, sampleNo);
+        " WHERE left(a.instrument,3)<>'@#@' and a.VALIDATE_FLAG='2' and a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 " +
+        " AND a.SAMPLE_NO=@p2";
                     break;
                 case LISHelper.SampleQueryActionType.ValidatedReulstInfo_TB_LABRESULTXJ:
-                    sql = string.Format(@"SELECT b.* FROM TB_CURRENT_SAMPLE_INFO a " +
+                    sql = @"SELECT b.* FROM TB_CURRENT_SAMPLE_INFO a " +
         " INNER JOIN TB_LABRESULTXJ b ON a.SAMPLE_DATE=b.SAMPLE_DATE " +
         " AND a.INSTRUMENT=b.INSTRUMENT AND a.SAMPLE_NO=b.SAMPLE_NO " +
-        " WHERE a.VALIDATE_FLAG='2' and a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' " +
-        " AND a.SAMPLE_NO='{2}'",
-                                                           sampleDate, instrument, sampleNo);
+        " WHERE a.VALIDATE_FLAG='2' and a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 " +
+        " AND a.SAMPLE_NO=@p2";
                     break;
                 case LISHelper.SampleQueryActionType.SampleFee:
-                    sql = string.Format(@"SELECT a.* FROM TB_CURRENT_SAMPLE_FEE a " +
-                        " WHERE a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' AND a.SAMPLE_NO='{2}'",
-                                                           sampleDate, instrument, sampleNo);
+                    sql = @"SELECT a.* FROM TB_CURRENT_SAMPLE_FEE a " +
+                        " WHERE a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 AND a.SAMPLE_NO=@p2";
                     break;
                 case LISHelper.SampleQueryActionType.UnSendSampleInfo:
+                    // SQL Server allows ORDER BY in a derived table only together with TOP.
+                    toNumber = " top 100 percent";
                     if (topNumber > 0)
                     {
                         toNumber = " top " + topNumber.ToString();
@@ -239,28 +234,26 @@ namespace BatchService.Framework.Utility
                     }
                     sql = string.Format(@"SELECT {0} a.*,b.INSTRUMENT_KIND,b.INSTRUMENT_NAME FROM TB_CURRENT_SAMPLE_INFO a" +
                         " INNER JOIN TB_INSTRUMENT_LIST b ON a.INSTRUMENT=b.INSTRUMENT_CODE  " +
-        " WHERE a.SAMPLE_DATE='{1}' " +
+        " WHERE a.SAMPLE_DATE=@p0 " +
         " AND a.VALIDATE_FLAG='1' AND (a.SendFlag =-2) and " +
-        " (a.ORDER_NO is not null and a.ORDER_NO<>'')", toNumber, sampleDate);
+        " (a.ORDER_NO is not null and a.ORDER_NO<>'')", toNumber);
                     break;
                 case LISHelper.SampleQueryActionType.TB_INSTRUMENT_LIST:
-                    sql = string.Format(@"SELECT * from TB_INSTRUMENT_LIST a WHERE a.INSTRUMENT_CODE='{0}'",
-                                                           instrument);
+                    sql = @"SELECT * from TB_INSTRUMENT_LIST a WHERE a.INSTRUMENT_CODE=@p1";
                     break;
                 case LISHelper.SampleQueryActionType.ValidatedResultInfo_BACT:
-                    sql = string.Format(@"SELECT c.TEST_METHOD as 'anti_testmethod', c.current_result as 'anti_result',c.addt_result as 'anti_addtresult', * FROM TB_CURRENT_SAMPLE_INFO a " +
+                    sql = @"SELECT c.TEST_METHOD as 'anti_testmethod', c.current_result as 'anti_result',c.addt_result as 'anti_addtresult', * FROM TB_CURRENT_SAMPLE_INFO a " +
         " INNER JOIN TB_BIO_CURRENT_BACT_RESULT b ON a.SAMPLE_DATE=b.SAMPLE_DATE AND a.INSTRUMENT=b.INSTRUMENT AND a.SAMPLE_NO=b.SAMPLE_NO " +
         " LEFT JOIN TB_BIO_CURRENT_ANTI_RESULT c ON b.SAMPLE_DATE=c.SAMPLE_DATE AND b.INSTRUMENT=c.INSTRUMENT AND b.SAMPLE_NO=c.SAMPLE_NO AND b.BACT_CODE=c.BACT_CODE" +
         " LEFT JOIN TB_BIO_ANTIBIOTICS_ITEM d ON c.INSTRUMENT=d.INSTRUMENT AND c.ANTI_CODE=d.ANTI_CODE " +
-        " WHERE a.VALIDATE_FLAG='2' and a.SAMPLE_DATE='{0}' AND a.INSTRUMENT='{1}' " +
-        " AND a.SAMPLE_NO='{2}' order by a.sample_date, a.instrument,a.sample_no,d.report_seq",
-                                                           sampleDate, instrument, sampleNo);
+        " WHERE a.VALIDATE_FLAG='2' and a.SAMPLE_DATE=@p0 AND a.INSTRUMENT=@p1 " +
+        " AND a.SAMPLE_NO=@p2 order by a.sample_date, a.instrument,a.sample_no,d.report_seq";
                     break;
                 default:
                     break;
             }
 
-            DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql).Tables[0];
+            DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, sampleDate, instrument, sampleNo).Tables[0];
             if (table.Rows.Count == 0)
             {
                 return "";
@@ -276,25 +269,22 @@ namespace BatchService.Framework.Utility
             switch (updateActionType)
             {
                 case LISHelper.UpdateActionType.Sending:
-                    sql = string.Format(@"update TB_CURRENT_SAMPLE_INFO set sendflag=1,sendtime='{3}',sendMessage='{4}' " +
-                        " WHERE SAMPLE_DATE='{0}' AND INSTRUMENT='{1}' AND SAMPLE_NO='{2}'",
-                                                            sampleDate, instrument, sampleNo, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message);
+                    sql = @"update TB_CURRENT_SAMPLE_INFO set sendflag=1,sendtime=@p3,sendMessage=@p4 " +
+                        " WHERE SAMPLE_DATE=@p0 AND INSTRUMENT=@p1 AND SAMPLE_NO=@p2";
                     break;
                 case LISHelper.UpdateActionType.Sended:
-                    sql = string.Format(@"update TB_CURRENT_SAMPLE_INFO set sendflag=2,sendtime='{3}',sendMessage='{4}' " +
-                        " WHERE SAMPLE_DATE='{0}' AND INSTRUMENT='{1}' AND SAMPLE_NO='{2}'",
-                                                            sampleDate, instrument, sampleNo, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message);
+                    sql = @"update TB_CURRENT_SAMPLE_INFO set sendflag=2,sendtime=@p3,sendMessage=@p4 " +
+                        " WHERE SAMPLE_DATE=@p0 AND INSTRUMENT=@p1 AND SAMPLE_NO=@p2";
                     break;
                 case LISHelper.UpdateActionType.SendError:
-                    sql = string.Format(@"update TB_CURRENT_SAMPLE_INFO set sendflag=-1,sendtime='{3}',sendMessage='{4}' " +
-                        " WHERE SAMPLE_DATE='{0}' AND INSTRUMENT='{1}' AND SAMPLE_NO='{2}'",
-                                                          sampleDate, instrument, sampleNo, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message);
+                    sql = @"update TB_CURRENT_SAMPLE_INFO set sendflag=-1,sendtime=@p3,sendMessage=@p4 " +
+                        " WHERE SAMPLE_DATE=@p0 AND INSTRUMENT=@p1 AND SAMPLE_NO=@p2";
                     break;
                 default:
                     break;
             }
 
-            return SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql);
+            return SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql, sampleDate, instrument, sampleNo, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message);
         }
 
         public string ExecuteItemQueryAction(string lisConnString, LISHelper.ItemQueryActionType itemActionType,
@@ -313,10 +303,9 @@ namespace BatchService.Framework.Utility
                     json.Add("RefLowest", "");
                     json.Add("RefHighest", "");
                     json.Add("ResultFlag", "M");
-                    sql = string.Format(@"SELECT * FROM TB_ITEM_PROPERTY a " +
-    " WHERE a.INSTRUMENT='{0}' AND a.ITEM_CODE='{1}'",
-                                                          instrument, itemCode);
-                    DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql).Tables[0];
+                    sql = @"SELECT * FROM TB_ITEM_PROPERTY a " +
+    " WHERE a.INSTRUMENT=@p0 AND a.ITEM_CODE=@p1";
+                    DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, instrument, itemCode).Tables[0];
                     DataRow row = table.Rows[0];
                     json["ItemCode"] = StringHelper.GetString(row["ITEM_CODE"]);
                     json["ItemName"] = StringHelper.GetString(row["ITEM_NAME"]);
@@ -349,30 +338,29 @@ namespace BatchService.Framework.Utility
                     }
                     //取TB_ITEM_LIMITS
                     sql = "";
-                    string sql5 = string.Format("SELECT * FROM TB_ITEM_LIMITS where 1=1 " +
-        " and INSTRUMENT='{0}' and ITEM_CODE='{1}' ",
-                                                              instrument, itemCode);
+                    string sql5 = "SELECT * FROM TB_ITEM_LIMITS where 1=1 " +
+        " and INSTRUMENT=@p0 and ITEM_CODE=@p1 ";
                     if (StringHelper.GetString(row["IS_GENDER"]) == "Y" && !string.IsNullOrEmpty(gender))
                     {
-                        sql += string.Format(" and GENDER='{0}'", gender);
+                        sql += " and GENDER=@p2";
                     }
                     if (StringHelper.GetString(row["IS_AGE"]) == "Y" && !string.IsNullOrEmpty(age))
                     {
-                        sql += string.Format(" and (AGE_LOW<={0} and AGE_HIGH>={0}) ", age);
+                        sql += " and (AGE_LOW<=@p3 and AGE_HIGH>=@p3) ";
                     }
                     if (StringHelper.GetString(row["IS_SAMPLETYPE"]) == "Y" && !string.IsNullOrEmpty(sampletype))
                     {
-                        sql += string.Format(" and SAMPLE_TYPE='{0}'", sampletype);
+                        sql += " and SAMPLE_TYPE=@p4";
                     }
                     if (StringHelper.GetString(row["IS_DISGNOSIS"]) == "Y" && !string.IsNullOrEmpty(diagnose))
                     {
-                        sql += string.Format(" and DISGNOSIS='{0}'", diagnose);
+                        sql += " and DISGNOSIS=@p5";
                     }
                     if (!string.IsNullOrEmpty(sql))
                     {
                         sql = sql5 + sql;
                         LogHelper.Debug("取参考值SQL:" + sql);
-                        DataTable table2 = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql).Tables[0];
+                        DataTable table2 = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, instrument, itemCode, gender, age, sampletype, diagnose).Tables[0];
                         if (table2.Rows.Count > 0)
                         {
                             DataRow row2 = table2.Rows[0];
@@ -384,7 +372,7 @@ namespace BatchService.Framework.Utility
                             double.TryParse(json["RefLowest"].ToString(), out rsl);
                             double.TryParse(json["RefHighest"].ToString(), out rsh);
                             json["ResultFlag"] = "M";
-                            if (rsh >= rsl)
+                            if (StringHelper.IsNumeric(result) && rsh >= rsl)
                             {
                                 if (rs > rsh)
                                 {
@@ -405,10 +393,9 @@ namespace BatchService.Framework.Utility
                     resultValue = JsonConvert.SerializeObject(json);
                     break;
                 case LISHelper.ItemQueryActionType.TB_ITEM_PROPERTY:
-                    sql = string.Format(@"SELECT * FROM TB_ITEM_PROPERTY a " +
-    " WHERE a.INSTRUMENT='{0}' AND a.ITEM_CODE='{1}'",
-                                                          instrument, itemCode);
-                    DataTable table3 = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql).Tables[0];
+                    sql = @"SELECT * FROM TB_ITEM_PROPERTY a " +
+    " WHERE a.INSTRUMENT=@p0 AND a.ITEM_CODE=@p1";
+                    DataTable table3 = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, instrument, itemCode).Tables[0];
                     resultValue = JsonConvert.SerializeObject(table3, new Newtonsoft.Json.Converters.DataTableConverter());
                     break;
                 default:
@@ -423,10 +410,9 @@ namespace BatchService.Framework.Utility
             string sql = "";
 
 
-            sql = string.Format(@"SELECT * FROM TB_FEEITEM_VS_REPORTITEM a " +
-" WHERE a.INSTRUMENT='{0}' AND a.FEEITEM_NO='{1}'",
-                                                  instrument, FeeItemCode);
-            DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql).Tables[0];
+            sql = @"SELECT * FROM TB_FEEITEM_VS_REPORTITEM a " +
+" WHERE a.INSTRUMENT=@p0 AND a.FEEITEM_NO=@p1";
+            DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, instrument, FeeItemCode).Tables[0];
             if (table.Rows.Count == 0)
             {
                 return "";
@@ -442,10 +428,9 @@ namespace BatchService.Framework.Utility
             //通道类型
             if (StringHelper.GetString(jontime[0]["INSTRUMENT_KIND"]).ToUpper() == "XJ")
             {
-                string sql = string.Format(@"delete FROM TB_LABRESULTXJ " +
-" WHERE instrument='{0}' AND sample_no='{1}' AND sample_date='{2}'",
-                                      instrument, sampleNo, sampleDate);
-                SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql);
+                string sql = @"delete FROM TB_LABRESULTXJ " +
+" WHERE instrument=@p0 AND sample_no=@p1 AND sample_date=@p2";
+                SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql, instrument, sampleNo, sampleDate);
                 string results = ExecuteSampleQueryAction(lisConnString, LISHelper.SampleQueryActionType.ValidatedResultInfo_BACT,
                                         instrument, sampleDate, sampleNo);
                 if (results.Length == 0) return;
@@ -453,20 +438,20 @@ namespace BatchService.Framework.Utility
                 int i = 1;
                 foreach (var jo in json)
                 {
-                    string sql2 = string.Format(@"SELECT COUNT(*) FROM TB_LABRESULTXJ a " +
-        " WHERE a.instrument='{0}' AND a.sample_no='{1}' AND a.sample_date='{2}' " +
-        " AND a.print_order='{3}'",
-                                                       instrument, sampleNo, sampleDate, i);
-                    int count = (int)SqlHelper.ExecuteScalar(lisConnString, CommandType.Text, sql2);
+                    string sql2 = @"SELECT COUNT(*) FROM TB_LABRESULTXJ a " +
+        " WHERE a.instrument=@p0 AND a.sample_no=@p1 AND a.sample_date=@p2 " +
+        " AND a.print_order=@p3";
+                    int count = (int)SqlHelper.ExecuteScalar(lisConnString, CommandType.Text, sql2, instrument, sampleNo, sampleDate, i);
                     if (count <= 0)
                     {
-                        sql2 = string.Format(@"INSERT INTO TB_LABRESULTXJ " +
+                        sql2 = @"INSERT INTO TB_LABRESULTXJ " +
                 " (instrument, sample_no, sample_date, print_order, bact_code, bact_name, " +
                 " anti_code, anti_name, bact_result, resultkind, anti_Result, addt_result, " +
                 " test_method, result_date_time, feeitem_no, feeitem_name, order_no, reqno," +
                 " bact_addtresult) " +
-                " VALUES ('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', " +
-                " '{6}', '{7}', '{8}', '{9}', '{10}', '{11}', '{12}', '{13}', '{14}', '{15}', '{16}', '{17}' , '{18}')",
+                " VALUES (@p0, @p1, @p2, @p3, @p4, @p5, " +
+                " @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17 , @p18)";
+                        SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql2,
                                                       jo["INSTRUMENT"].ToString(), jo["SAMPLE_NO"].ToString(), jo["SAMPLE_DATE"].ToString(), i,
                                                       StringHelper.GetString(jo["BACT_CODE"]), StringHelper.GetString(jo["BACT_NAME"]),
                                                       StringHelper.GetString(jo["ANTI_CODE"]), StringHelper.GetString(jo["ANTI_NAME"]),
@@ -475,7 +460,6 @@ namespace BatchService.Framework.Utility
                                                       StringHelper.GetString(jo["anti_testmethod"]), StringHelper.GetString(jo["FIRST_VALIDATE_DATE"]),
                                                       "", "", "", "",
                                                       StringHelper.GetString(jo["ADDT_RESULT"]));
-                        SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql2);
                         //PrintOrder增加1
                         i = i + 1;
                     }
@@ -483,21 +467,19 @@ namespace BatchService.Framework.Utility
             }
             else
             {
-                string sql = string.Format(@"delete FROM TB_LABRESULT " +
-    " WHERE instrument='{0}' AND sample_no='{1}' AND sample_date='{2}'",
-                                      instrument, sampleNo, sampleDate);
-                SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql);
+                string sql = @"delete FROM TB_LABRESULT " +
+    " WHERE instrument=@p0 AND sample_no=@p1 AND sample_date=@p2";
+                SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql, instrument, sampleNo, sampleDate);
                 string results = ExecuteSampleQueryAction(lisConnString, LISHelper.SampleQueryActionType.ValidatedResultInfo_TB_CURRENT_ITEM_RESULT,
                                         instrument, sampleDate, sampleNo);
                 if (results.Length == 0) return;
                 JArray json = JsonConvert.DeserializeObject(results) as JArray;
                 foreach (JObject jo in json)
                 {
-                    string sql2 = string.Format(@"SELECT COUNT(*) FROM TB_LABRESULT a " +
-        " WHERE a.instrument='{0}' AND a.sample_no='{1}' AND a.sample_date='{2}' " +
-        " AND a.item_no='{3}'",
-                                                       instrument, sampleNo, sampleDate, jo["ITEM_CODE"].ToString());
-                    int count = (int)SqlHelper.ExecuteScalar(lisConnString, CommandType.Text, sql2);
+                    string sql2 = @"SELECT COUNT(*) FROM TB_LABRESULT a " +
+        " WHERE a.instrument=@p0 AND a.sample_no=@p1 AND a.sample_date=@p2 " +
+        " AND a.item_no=@p3";
+                    int count = (int)SqlHelper.ExecuteScalar(lisConnString, CommandType.Text, sql2, instrument, sampleNo, sampleDate, jo["ITEM_CODE"].ToString());
                     if (count <= 0)
                     {
                         string results2 = ExecuteItemQueryAction(lisConnString, LISHelper.ItemQueryActionType.GetCalcuatedItemProperty,
@@ -508,18 +490,18 @@ namespace BatchService.Framework.Utility
                                                                 , jo["DIAGNOSE"].ToString());
                         JObject jdata = JsonConvert.DeserializeObject(results2) as JObject;
                         //插入TB_LABRESULT
-                        sql2 = string.Format(@"INSERT INTO TB_LABRESULT " +
+                        sql2 = @"INSERT INTO TB_LABRESULT " +
                 " (instrument, sample_no, sample_date, item_no, " +
                 " item_name, print_order, result_date_time, result, unit, resultflag, ref, " +
                 " feeitem_no, feeitem_name, order_no, reqno) " +
-                " VALUES ('{0}', '{1}', '{2}', '{3}', '{4}', {5}, '{6}', '{7}', '{8}', '{9}' , '{10}', '{11}', '{12}', '{13}', '{14}')",
+                " VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9 , @p10, @p11, @p12, @p13, @p14)";
+                        SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql2,
                                                       jo["INSTRUMENT"].ToString(), jo["SAMPLE_NO"].ToString(), jo["SAMPLE_DATE"].ToString(),
                                                       StringHelper.GetString(jo["ITEM_CODE"]), StringHelper.GetString(jo["ITEM_NAME"]),
                                                       StringHelper.GetString(jo["REPORT_SEQ"]), StringHelper.GetString(jo["FIRST_VALIDATE_DATE"]),
                                                       StringHelper.GetString(jo["CURRENT_RESULT"]), StringHelper.GetString(jdata["Unit"]), StringHelper.GetString(jdata["ResultFlag"]),
                                                       StringHelper.GetString(jdata["Ref"]),
                                                       "", "", "", "");
-                        SqlHelper.ExecuteNonQuery(lisConnString, CommandType.Text, sql2);
                     }
                 }
             }
@@ -538,8 +520,8 @@ namespace BatchService.Framework.Utility
 
         public string getOperatorCodeByName(string lisConnString, string name)
         {
-            string sql = string.Format("select a.operator_id from tb_operator a where a.OPERATE_NAME='{0}'", name);
-            return StringHelper.GetString(SqlHelper.ExecuteScalar(lisConnString, CommandType.Text, sql));
+            string sql = "select a.operator_id from tb_operator a where a.OPERATE_NAME=@p0";
+            return StringHelper.GetString(SqlHelper.ExecuteScalar(lisConnString, CommandType.Text, sql, name));
         }
         #endregion
     }

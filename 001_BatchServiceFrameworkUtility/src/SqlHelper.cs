@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
@@ -6,7 +7,8 @@ namespace BatchService.Framework.Utility
 {
     /// <summary>
     /// ADO.NET helper. Connections come from the DbProviderFactory that the appSetting
-    /// DbProviderName names (System.Data.SqlClient when unset).
+    /// DbProviderName names (System.Data.SqlClient when unset). The values given after the
+    /// command text are bound in order as the parameters @p0, @p1, ... (null as DBNull).
     /// </summary>
     public static class SqlHelper
     {
@@ -15,11 +17,18 @@ namespace BatchService.Framework.Utility
             get { return DbProviderFactories.GetFactory(ConfigurationManager.AppSettings["DbProviderName"] ?? "System.Data.SqlClient"); }
         }
 
-        private static DbCommand CreateCommand(DbConnection connection, CommandType commandType, string commandText)
+        private static DbCommand CreateCommand(DbConnection connection, CommandType commandType, string commandText, object[] parameterValues)
         {
             var command = connection.CreateCommand();
             command.CommandType = commandType;
             command.CommandText = commandText;
+            for (int i = 0; i < parameterValues.Length; i++)
+            {
+                var parameter = command.CreateParameter();
+                parameter.ParameterName = "@p" + i;
+                parameter.Value = parameterValues[i] ?? DBNull.Value;
+                command.Parameters.Add(parameter);
+            }
             return command;
         }
 
@@ -31,10 +40,10 @@ namespace BatchService.Framework.Utility
             return connection;
         }
 
-        public static DataSet ExecuteDataset(string connectionString, CommandType commandType, string commandText)
+        public static DataSet ExecuteDataset(string connectionString, CommandType commandType, string commandText, params object[] parameterValues)
         {
             using (var connection = Open(connectionString))
-            using (var command = CreateCommand(connection, commandType, commandText))
+            using (var command = CreateCommand(connection, commandType, commandText, parameterValues))
             {
                 var adapter = Factory.CreateDataAdapter();
                 adapter.SelectCommand = command;
@@ -44,19 +53,19 @@ namespace BatchService.Framework.Utility
             }
         }
 
-        public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText)
+        public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText, params object[] parameterValues)
         {
             using (var connection = Open(connectionString))
-            using (var command = CreateCommand(connection, commandType, commandText))
+            using (var command = CreateCommand(connection, commandType, commandText, parameterValues))
             {
                 return command.ExecuteNonQuery();
             }
         }
 
-        public static object ExecuteScalar(string connectionString, CommandType commandType, string commandText)
+        public static object ExecuteScalar(string connectionString, CommandType commandType, string commandText, params object[] parameterValues)
         {
             using (var connection = Open(connectionString))
-            using (var command = CreateCommand(connection, commandType, commandText))
+            using (var command = CreateCommand(connection, commandType, commandText, parameterValues))
             {
                 var value = command.ExecuteScalar();
                 // COUNT(*) is an int on SQL Server; MySQL-family providers return a long.

@@ -39,6 +39,22 @@ namespace peltaRia.Tests
         }
 
         [Fact]
+        public void A_qualitative_result_is_not_flagged_against_a_numeric_range()
+        {
+            SqlHelper.ExecuteNonQuery(Lis, System.Data.CommandType.Text, "UPDATE TB_ITEM_LIMITS SET LIMIT_LOW = @p0", "5");
+            var json = JObject.Parse(helper.ExecuteItemQueryAction(Lis, LISHelper.ItemQueryActionType.GetCalcuatedItemProperty, "BC01", "ALT", "阴性", "M", "8"));
+            Assert.Equal("M", json["ResultFlag"].ToString());
+        }
+
+        [Fact]
+        public void An_operator_code_is_found_by_name()
+        {
+            SqlHelper.ExecuteNonQuery(Lis, System.Data.CommandType.Text, "INSERT INTO TB_OPERATOR (OPERATOR_ID, OPERATE_NAME) VALUES (@p0, @p1)", "008", "O'Neil");
+            Assert.Equal("007", helper.getOperatorCodeByName(Lis, "李医生"));
+            Assert.Equal("008", helper.getOperatorCodeByName(Lis, "O'Neil"));
+        }
+
+        [Fact]
         public void Validated_results_are_transferred_once()
         {
             helper.TransferResultToLABRESULT(Lis, "BC01", "2017-03-01", "1");
