@@ -85,7 +85,13 @@ namespace peltaRia.Data.DBContext
                 ? TransactionalBehavior.DoNotEnsureTransaction
                 : TransactionalBehavior.EnsureTransaction;
 
+            var previousTimeout = this.Database.CommandTimeout;
+            if (timeout.HasValue)
+            {
+                this.Database.CommandTimeout = timeout;
+            }
             var result = this.Database.ExecuteSqlCommand(transactionalBehavior, sql, parameters);
+            this.Database.CommandTimeout = previousTimeout;
 
             return result;
         }
