@@ -70,13 +70,13 @@ namespace peltaRia.Service
                 // QCDistributionId.
                 var QcDistribution = PalGainEngine.Instance.Resolve<QCService>().GetQcDistributions().Where(p => p.Id == regInfo.QCDistributionId).FirstOrDefault();
                 s = s.Replace("[挂号信]", regInfo.LetterNo);
-                s = s.Replace("[质评号]", QcDistribution.DistNo);
+                s = s.Replace("[质评号]", QcDistribution?.DistNo);
                 // The category placeholder receives the numeric ProjectId, not a display name.
                 s = s.Replace("[质评类别]", regInfo.ProjectId.ToString());
                 s = s.Replace("[快递单号]", regInfo.EMSNo);
                 // A missing date becomes default(DateTime), so it is rendered as "0001-01-01".
-                s = s.Replace("[质评开始日期]", QcDistribution.IssuedDate.GetValueOrDefault().ToString("yyyy-MM-dd"));
-                s = s.Replace("[质评结束日期]", QcDistribution.CloseDate.GetValueOrDefault().ToString("yyyy-MM-dd"));
+                s = s.Replace("[质评开始日期]", QcDistribution?.IssuedDate.GetValueOrDefault().ToString("yyyy-MM-dd"));
+                s = s.Replace("[质评结束日期]", QcDistribution?.CloseDate.GetValueOrDefault().ToString("yyyy-MM-dd"));
             }
             if (info != null)
             {
@@ -121,48 +121,48 @@ namespace peltaRia.Service
 
                 if (Contains(s, "[操作人名称]"))
                 {
-                    s = Replace(s, "[操作人名称]", info.ManagerName);
+                    s = Replace(s, "[操作人名称]", info.OperatorName);
                 }
                 if (Contains(s, "[操作人固话]"))
                 {
-                    s = Replace(s, "[操作人固话]", info.ManagerPhone);
+                    s = Replace(s, "[操作人固话]", info.OperatorPhone);
                 }
                 if (Contains(s, "[操作人传真]"))
                 {
-                    s = Replace(s, "[操作人传真]", info.ManagerFax);
+                    s = Replace(s, "[操作人传真]", info.OperatorFax);
                 }
                 if (Contains(s, "[操作人手机]"))
                 {
-                    s = Replace(s, "[操作人手机]", info.ManagerMobile);
+                    s = Replace(s, "[操作人手机]", info.OperatorMobile);
                 }
                 if (Contains(s, "[操作人邮箱]"))
                 {
-                    s = Replace(s, "[操作人邮箱]", info.ManagerEmail);
+                    s = Replace(s, "[操作人邮箱]", info.OperatorEmail);
                 }
 
                 if (Contains(s, "[负责人名称]"))
                 {
-                    s = Replace(s, "[负责人名称]", info.OperatorName);
+                    s = Replace(s, "[负责人名称]", info.ManagerName);
                 }
 
                 if (Contains(s, "[负责人固话]"))
                 {
-                    s = Replace(s, "[负责人固话]", info.OperatorPhone);
+                    s = Replace(s, "[负责人固话]", info.ManagerPhone);
                 }
 
                 if (Contains(s, "[负责人传真]"))
                 {
-                    s = Replace(s, "[负责人传真]", info.OperatorFax);
+                    s = Replace(s, "[负责人传真]", info.ManagerFax);
                 }
 
                 if (Contains(s, "[负责人手机]"))
                 {
-                    s = Replace(s, "[负责人手机]", info.OperatorMobile);
+                    s = Replace(s, "[负责人手机]", info.ManagerMobile);
                 }
 
                 if (Contains(s, "[负责人邮箱]"))
                 {
-                    s = Replace(s, "[负责人邮箱]", info.OperatorEmail);
+                    s = Replace(s, "[负责人邮箱]", info.ManagerEmail);
                 }
                 if (Contains(s, "[质项类别]"))
                 {

@@ -38,6 +38,32 @@ namespace peltaRia.Tests
         }
 
         [Fact]
+        public void A_request_without_a_valid_login_is_sent_to_the_login_page()
+        {
+            foreach (var admin in new[] { null, "2" })
+            {
+                foreach (var action in new[] { "UpdatePwd", "FileUpload", "PrintLabInfo", "ImportLabs", "SetpLab" })
+                {
+                    Assert.Contains("/backstage/Login", Invoke<BackstageController>(action, adminId: admin));
+                }
+            }
+            Assert.Null(Invoke<BackstageController>("SetpLab", adminId: "1"));
+            Assert.Equal("/home/Login", Invoke<UserUIController>("PdfPrint"));
+        }
+
+        /// <summary>
+        /// Posts an empty form to the action through MVC's invoker, with its filters; gives where
+        /// the answer redirects to.
+        /// </summary>
+        private static string Invoke<T>(string action, string adminId = null) where T : Controller
+        {
+            Site.Request(adminId: adminId, contentType: "application/x-www-form-urlencoded", body: new byte[0]);
+            var controller = Site.Controller<T>();
+            Assert.True(new ControllerActionInvoker().InvokeAction(controller.ControllerContext, action));
+            return HttpContext.Current.Response.RedirectLocation;
+        }
+
+        [Fact]
         public void An_approved_lab_logs_in_and_an_unapproved_one_does_not()
         {
             var lab = Site.Lab("QC7");
@@ -176,6 +202,10 @@ namespace peltaRia.Tests
             var template = Site.Resolve<AccountService>().MenusId(18);
             Site.Controller<BackstageController>().SeveEmileMass(new EmileMassViewModel { QCId = round.Id, Menus = template });
             Assert.Equal(new[] { "QC1@lab.test", "QC2@lab.test" }, Site.Queued().Select(p => p.EmileName).OrderBy(p => p));
+
+            var toOperators = new Menus { Id = template.Id, Name = template.Name, Url = "操作人", Contents = template.Contents };
+            Site.Controller<BackstageController>().SeveEmileMass(new EmileMassViewModel { QCId = round.Id, Menus = toOperators });
+            Assert.Equal(new[] { "QC1.op@lab.test", "QC2.op@lab.test" }, Site.Queued().Skip(2).Select(p => p.EmileName).OrderBy(p => p));
         }
 
         [Fact]
@@ -186,10 +216,14 @@ namespace peltaRia.Tests
             var model = UserRequestInfoModel.FromEntity(application);
             model.CompanyName = "市第一人民医院";
             model.ManagerEmail = "new@lab.test";
+            model.City = "南京市";
+            model.District = "鼓楼区";
             var answer = (LabViewModel)Site.Json(Site.Controller<BackstageController>().ConfirmLabInfo(existing.Id, model));
             Assert.Equal(existing.Id, answer.Labinfo.Id);
             var accounts = Site.Resolve<AccountService>();
-            Assert.Equal("new@lab.test", accounts.UserRequestInfo(existing.Id).ManagerEmail);
+            var kept = accounts.UserRequestInfo(existing.Id);
+            Assert.Equal("new@lab.test", kept.ManagerEmail);
+            Assert.Equal("南京市鼓楼区", kept.City + kept.District);
             Assert.Null(accounts.UserRequestInfo(application.Id));
         }
 
@@ -302,6 +336,7 @@ namespace peltaRia.Tests
             var page = (QCDistributionPageViewModel)Site.Json(Site.Controller<BackstageController>().QCDistributionLabs(round.Id, "qc2"));
             var row = page.CurrentQCDistribution.LabList.Single();
             Assert.Equal("QC2", row.LabCode);
+            Assert.Equal(1, page.PageNavInfo.PageItemCount);
             Assert.False(row.IsSelected);
         }
 
@@ -336,6 +371,7 @@ namespace peltaRia.Tests
             var mails = Site.Queued();
             Assert.All(mails, p => Assert.Equal("QC1@lab.test", p.EmileName));
             Assert.Contains("QC1医院", mails[0].Boody);
+            Assert.StartsWith("张三您好", mails[0].Boody);
             Assert.Contains("质评2017-1已发放", mails[1].Boody);
             Assert.Contains("登录名QC1", mails[1].Boody);
         }

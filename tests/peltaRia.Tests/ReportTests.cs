@@ -176,6 +176,36 @@ namespace peltaRia.Tests
         }
 
         [Fact]
+        public void A_sheet_without_the_identification_part_is_scored_with_the_others()
+        {
+            var round = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
+            var backstage = Site.Controller<BackstageController>();
+            var reference = new AnswerInfoViewModel
+            {
+                Part1 = new AnswerInfoViewModel.Part1Class(), Part2 = new AnswerInfoViewModel.Part2Class(), Part3 = new AnswerInfoViewModel.Part3Class(),
+                Part4 = new AnswerInfoViewModel.Part4Class(), Part5 = new AnswerInfoViewModel.Part5Class { CB12_111 = "True" }, Part6 = new AnswerInfoViewModel.Part6Class()
+            };
+            backstage.SaveStandAnswerInfo(new QCDistributionRegisterInfoViewModel { QCDistributionId = round.Id, AnswerInfo = reference });
+            var qc = Site.Resolve<QCService>();
+            foreach (var field in new[] { "11", "12", "21", "22", "31", "32", "33" })
+            {
+                for (int patient = 1; patient <= 3; patient++)
+                {
+                    qc.SaveApproval(new ApprovalInfo { QCDistributionID = round.Id, FieldName = field, FieldPatient = patient.ToString(), Score = 2 });
+                }
+            }
+            foreach (var registration in qc.GetQcDistributionRegisters().ToList())
+            {
+                var sheet = QCDistributionRegisterInfoViewModel.FromEntity(registration);
+                sheet.AnswerInfo.Part5 = null;
+                sheet.IsSubmit = true;
+                backstage.saveAnswerInfo(sheet);
+            }
+            Assert.Equal("ok", Site.Json(backstage.DoStatistics(round.Id)));
+            Assert.Equal(new[] { 2.0, 2.0 }, qc.GetResultSpercentages().Select(p => p.KangtiIdentity_Score));
+        }
+
+        [Fact]
         public void The_printed_result_is_a_pdf_of_the_posted_html()
         {
             var lab = Site.Lab("QC1");

@@ -70,7 +70,7 @@ namespace peltaRia.Controllers
                 if (userInfo.Remark != Session["ValidateCode"].ToString())
                     return Json("yzm", JsonRequestBehavior.AllowGet);
                 var md5_password = MD5Helper.MD5Encrypt3(userInfo.Password);
-                var u = m_AccountService.GetUsers().FirstOrDefault(p => p.UserNo == userInfo.UserNo && (p.Password == userInfo.Password || p.Password == md5_password));
+                var u = m_AccountService.GetUsers().FirstOrDefault(p => p.UserNo == userInfo.UserNo && p.Password == md5_password);
   
                 if (u != null)
                 {
@@ -103,8 +103,10 @@ namespace peltaRia.Controllers
             }
         }
 
+        [AdminLogin]
         public ActionResult UpdatePwd(UserInfo info)
         {
+            info.Password = MD5Helper.MD5Encrypt3(info.Password);
             m_AccountService.UpdeteUser(info);
             return Json("ok");
         }
@@ -324,9 +326,14 @@ namespace peltaRia.Controllers
         }
 
         [HttpPost]
+        [AdminLogin]
         public ActionResult ImportLabs(int oriDistId, int TargetDistId)
         {
             var qcDistInfo = this._qcService.GetQcDistributions().FirstOrDefault(p => p.Id == TargetDistId);
+            if (qcDistInfo == null)
+            {
+                return HttpNotFound();
+            }
             var labs = this._qcService.GetQcDistributionRegisters().Where(p => p.QCDistributionId == TargetDistId).ToList();
             //先全部删除
             for (var i = 0; i < labs.Count; ++i)
@@ -353,6 +360,7 @@ namespace peltaRia.Controllers
         /// </summary>
         /// <param name="regInfoivewModel"></param>
         /// <returns></returns>
+        [AdminLogin]
         public ActionResult switchNextOne(QCDistributionRegisterInfoViewModel regInfoivewModel)
         {
 
@@ -462,7 +470,11 @@ namespace peltaRia.Controllers
         {
             string Useerid = Cookie.GetValue("login_admin");
             var qcDistributionInfo = _qcService.GetQcDistributions().FirstOrDefault(p => p.Id == qcDistributionId);
-            if (qcDistributionInfo != null && qcDistributionInfo.QCDistributionRegisters.Count > 0)
+            if (qcDistributionInfo == null)
+            {
+                return HttpNotFound();
+            }
+            if (qcDistributionInfo.QCDistributionRegisters.Count > 0)
             {
                 qcDistributionInfo.QCDistributionRegisters.ForEach(info =>
                 {
@@ -481,6 +493,7 @@ namespace peltaRia.Controllers
             return GetAnswerList(qcDistributionId, 1, 20);
         }
 
+        [AdminLogin]
         public ActionResult DoStatistics(int qcDistributionId)
         {
             try
@@ -559,6 +572,7 @@ namespace peltaRia.Controllers
 
 
 
+        [AdminLogin]
         public ActionResult GetPaperContent(int qcDistributionId, int LabId)
         {
             return Json(new ShowPageViewModel(qcDistributionId, LabId));
@@ -574,9 +588,10 @@ namespace peltaRia.Controllers
         /// <param name="qcDistributionId"></param>
         /// <param name="labInfoId"></param>
         /// <returns></returns>
+        [AdminLogin]
         public ActionResult PrintLabInfo(string rdlcName, int labInfoId, int qcDistributionId)
         {
-            var path = Path.Combine(Directory.GetParent(AssemblyHelper.GetBaseDirectory()).FullName, "Reports", rdlcName);
+            var path = Path.Combine(Directory.GetParent(AssemblyHelper.GetBaseDirectory()).FullName, "Reports", Path.GetFileName(rdlcName));
             var tmpPath = Path.Combine(Directory.GetParent(AssemblyHelper.GetBaseDirectory()).FullName, "Reports", "temp");
             if (!Directory.Exists(tmpPath))
             {
@@ -592,6 +607,7 @@ namespace peltaRia.Controllers
         }
 
         
+        [AdminLogin]
         public ActionResult PrintEnvelope(int labInfoId, int qcDistributionId)
         {
 
@@ -612,6 +628,7 @@ namespace peltaRia.Controllers
             return Json(String.Format("{0}/Reports/temp/{1}", Request.Url.Authority, fileInfo.Name));
         }
 
+        [AdminLogin]
         public ActionResult sendEMSEmail(int labInfoId, int qcDistributionId)
         {
             // 获取模板
@@ -693,6 +710,7 @@ namespace peltaRia.Controllers
             return Json(viewModel, JsonRequestBehavior.AllowGet);
         }
 
+        [AdminLogin]
         public ActionResult SaveDistribution(QCDistributionPageViewModel viewModel)
         {
             viewModel.QCDistributions.ForEach(x =>
@@ -714,6 +732,7 @@ namespace peltaRia.Controllers
             return Json(vModel, JsonRequestBehavior.AllowGet);
         }
 
+        [AdminLogin]
         public ActionResult deleteDistributionRegisterInfo(UserRequestViewModel viewModel)
         {
             var info = this._qcService.GetQcDistributionRegisters().FirstOrDefault(p => p.Id == viewModel.QCDistributionRegisterId);
@@ -758,6 +777,7 @@ namespace peltaRia.Controllers
             }
         }
 
+        [AdminLogin]
         public ActionResult PageIndex(string Page, string State, DateTime? date1, DateTime? date2)
         {
             int pageIndex = 1;
@@ -792,6 +812,7 @@ namespace peltaRia.Controllers
             }
         }
 
+        [AdminLogin]
         public ActionResult IndexSou(string Page, DateTime date1, DateTime date2)
         {
             int pageIndex = 1;
@@ -976,6 +997,7 @@ namespace peltaRia.Controllers
             return View(model);
         }
 
+        [AdminLogin]
         public ActionResult SetpLab(string LabCode, string shang)
         {
             UserRequestInfoModel info = new UserRequestInfoModel();
@@ -1109,12 +1131,13 @@ namespace peltaRia.Controllers
             }
             UserRequestViewModel1 model = UserRequestViewModel1.GetUserRequestViewModel(pageIndex, state, where, name, "admin");
             model.CurrentPageIndex = pageIndex;
-            model.UserRequestInfoList.OrderBy(p => p.LabCode).ToList();
+            model.UserRequestInfoList = model.UserRequestInfoList.OrderBy(p => p.LabCode).ToList();
             model.where = where;
             model.name = name;
             return View(model);
         }
 
+        [AdminLogin]
         public ActionResult LabExcelDate(DateTime Date1, DateTime Date2)
         {
             List<UserRequestInfo> infolist = this.m_AccountService.GetUserRequestInfo().Where(p=>p.State == 1 && p.UpdateTime > Date1 && p.UpdateTime < Date2).OrderBy(p => p.LabCode).ToList();
@@ -1238,6 +1261,7 @@ namespace peltaRia.Controllers
         /// </summary>
         /// <param name="qcDistributionId"></param>
         /// <returns></returns>
+        [AdminLogin]
         public ActionResult downloadStat(int qcDistributionId)
         {
             try
@@ -1435,6 +1459,7 @@ namespace peltaRia.Controllers
             catch (Exception ex)
             {
                 LogHelper.Error(ex.ToString());
+                return Content("出现错误:" + ex.Message);
             }
             return View("AnswerManage");
         }
@@ -1514,6 +1539,7 @@ namespace peltaRia.Controllers
         }
         #endregion       
         #region ExcelToExcel
+        [AdminLogin]
         public void ToExcel(int model)
         {
             try
@@ -1534,6 +1560,7 @@ namespace peltaRia.Controllers
             catch (Exception ex)
             {
                 LogHelper.Error(ex.ToString());
+                Response.Write("出现错误:" + ex.Message);
             }
         }
         #endregion
@@ -1582,7 +1609,7 @@ namespace peltaRia.Controllers
                 {
                     peltaRia.Data.Domain.Backstage.EmileInfo infos1 = new peltaRia.Data.Domain.Backstage.EmileInfo();
                     infos1.Boody = Bdoy;
-                    infos1.EmileName = info.ManagerEmail;
+                    infos1.EmileName = info.OperatorEmail;
                     infos1.Title = menus.Name;
                     infos1.Type = menus.Id;
                     infos1.Explain = menus.Title;
@@ -1593,7 +1620,7 @@ namespace peltaRia.Controllers
                 {
                     peltaRia.Data.Domain.Backstage.EmileInfo infos1 = new peltaRia.Data.Domain.Backstage.EmileInfo();
                     infos1.Boody = Bdoy;
-                    infos1.EmileName = info.OperatorEmail;
+                    infos1.EmileName = info.ManagerEmail;
                     infos1.Title = menus.Name;
                     infos1.Type = menus.Id;
                     infos1.Explain = menus.Title;
@@ -1616,6 +1643,7 @@ namespace peltaRia.Controllers
             return View(model);
         }
 
+        [AdminLogin]
         public ActionResult FileUpload(string id)
         {
             var baseDirectory = AssemblyHelper.GetBaseDirectory();
@@ -1626,7 +1654,7 @@ namespace peltaRia.Controllers
             if (file != null)
             {
                 Stream fileStream = file.InputStream;
-                string fileName = file.FileName;
+                string fileName = Path.GetFileName(file.FileName);
                 newName = fileName.Replace(Path.GetFileNameWithoutExtension(file.FileName), "timp" + id);
                 path = "../files/" + newName;
                 var filepath = Server.MapPath("~/files/" + newName);
@@ -1639,6 +1667,7 @@ namespace peltaRia.Controllers
             return Json(new { path }, JsonRequestBehavior.AllowGet);
         }
 
+        [AdminLogin]
         public void DownloadFile(string fileName)
         {
             var baseDirectory = System.IO.Path.GetFullPath(Server.MapPath("~/files"));
@@ -1730,7 +1759,7 @@ namespace peltaRia.Controllers
                     {
                         EmileInfo infos1 = new EmileInfo();
                         infos1.Boody = Bdoy;
-                        infos1.EmileName = ent.ManagerEmail;
+                        infos1.EmileName = ent.OperatorEmail;
                         infos1.Title = info.Menus.Name;
                         infos1.Type = info.Menus.Id;
                         infos1.Explain = info.Menus.Title;
@@ -1741,7 +1770,7 @@ namespace peltaRia.Controllers
                     {
                         EmileInfo infos1 = new EmileInfo();
                         infos1.Boody = Bdoy;
-                        infos1.EmileName = ent.OperatorEmail;
+                        infos1.EmileName = ent.ManagerEmail;
                         infos1.Title = info.Menus.Name;
                         infos1.Type = info.Menus.Id;
                         infos1.Explain = info.Menus.Title;
@@ -1757,6 +1786,7 @@ namespace peltaRia.Controllers
         #endregion
 
         #region Excel
+        [AdminLogin]
         public ActionResult Quality_Excel(string selectModel)
         {
             try

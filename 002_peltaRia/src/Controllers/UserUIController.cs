@@ -186,6 +186,7 @@ namespace peltaRia.Controllers
 
             return View(model);
         }
+        [UserLogin]
         public ActionResult PdfPrint(int qcDistId, int LabId)
         {
             try
@@ -205,8 +206,8 @@ namespace peltaRia.Controllers
             catch (Exception ex)
             {
                 BatchService.Framework.Utility.LogHelper.Error(ex.ToString());
+                return Content("出现错误:" + ex.Message);
             }
-            return View("");
         }
 
 
@@ -217,6 +218,7 @@ namespace peltaRia.Controllers
         /// <param name="qcDistId"></param>
         /// <param name="html"></param>
         /// <returns></returns>
+        [UserLogin]
         [ValidateInput(false)]
         public ActionResult PdfPrint2(int qcDistId, string html, int? LabId)
         {
@@ -334,6 +336,11 @@ namespace peltaRia.Controllers
             try
             {
                 QCDistributionRegisterInfo entity;
+                var stored = _qcService.GetQcDistributionRegister(viewModel.Id);
+                if ((stored == null ? viewModel.LabId : stored.LabId).ToString() != Cookie.GetValue("login_user"))
+                {
+                    return Json("no");
+                }
                 entity = QCDistributionRegisterInfoViewModel.ToEntity(viewModel);
                 entity.ModifyUser = "admin";
                 entity.ModifyTime = DateTime.Now;
@@ -343,8 +350,8 @@ namespace peltaRia.Controllers
             catch (Exception ex)
             {
                 BatchService.Framework.Utility.LogHelper.Error(ex.ToString());
+                return Json(ex.Message, JsonRequestBehavior.AllowGet);
             }
-            return Json(viewModel, JsonRequestBehavior.AllowGet);
         }
 
         [UserLogin]

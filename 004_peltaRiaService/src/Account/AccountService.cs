@@ -74,6 +74,8 @@ namespace peltaRia.Service.Account
             oriLabEntity.Address = ddd.Address;
             oriLabEntity.PostCode = ddd.PostCode;
             oriLabEntity.Province = ddd.Province;
+            oriLabEntity.City = ddd.City;
+            oriLabEntity.District = ddd.District;
 
 
 

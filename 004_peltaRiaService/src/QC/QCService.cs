@@ -69,7 +69,7 @@ namespace peltaRia.Service.QC
             // FileMode.Open requires the template to exist. The stream is closed right after
             // loading, and every change below is made only to the in-memory copy, never to the
             // template file.
-            using (FileStream stream = new FileStream(excelPath, FileMode.Open))
+            using (FileStream stream = new FileStream(excelPath, FileMode.Open, FileAccess.Read))
             {
                 ef = ExcelFile.Load(stream, LoadOptions.XlsxDefault);
             }
@@ -1042,11 +1042,11 @@ namespace peltaRia.Service.QC
             }
             if (strProcessor.Contains(ent.Url, "操作人"))
             {
-                cc = labInfo.ManagerEmail;
+                cc = labInfo.OperatorEmail;
             }
             if (strProcessor.Contains(ent.Url, "负责人"))
             {
-                cc = labInfo.OperatorEmail;
+                cc = labInfo.ManagerEmail;
 
             }
             SendMail(ent, cc, body);
@@ -1111,8 +1111,8 @@ namespace peltaRia.Service.QC
 
 
         /// <summary>
-        /// Child registrations are deleted before the round itself. The loop repeats until the
-        /// collection is empty, and Ids of 0 or below are ignored.
+        /// Child registrations are deleted before the round itself. Those never stored (Id 0 or
+        /// below) are only taken out of the collection.
         /// </summary>
         public void DeleteQcDistribution(QCDistribution qcDistribution)
         {
@@ -1120,7 +1120,7 @@ namespace peltaRia.Service.QC
             {
                 if (qcDistribution.QCDistributionRegisters != null && qcDistribution.QCDistributionRegisters.Count > 0)
                 {
-                    while (qcDistribution.QCDistributionRegisters.Count > 0)
+                    if (qcDistribution.QCDistributionRegisters.Count > 0)
                     {
                         qcDistribution.QCDistributionRegisters.ToList().ForEach(x =>
                         {
@@ -1128,7 +1128,7 @@ namespace peltaRia.Service.QC
                         });
                     }
                 }
-                qcDistribution.QCDistributionRegisters.Clear();
+                qcDistribution.QCDistributionRegisters?.Clear();
                 _qcDistributions.Delete(qcDistribution);
             }
         }
@@ -1257,6 +1257,10 @@ namespace peltaRia.Service.QC
 
 
             bmp.Save(tempJpegFile);
+            g.Dispose();
+            bmp.Dispose();
+            mf.Dispose();
+            stream.Dispose();
 
             pp.Dispose();
             return tempJpegFile;

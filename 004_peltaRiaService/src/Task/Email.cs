@@ -110,6 +110,11 @@ namespace peltaRia.Service.Task
                 BatchService.Framework.Utility.LogHelper.Error(ex.ToString());
                 throw ex;
             }
+            finally
+            {
+                message.Dispose();
+                smtpClient.Dispose();
+            }
             return mailSent;
         }
         #endregion

@@ -11,7 +11,7 @@ namespace peltaRia.App_Start.Attribute
         public override void OnActionExecuting(ActionExecutingContext filterContext)
         {
             var useID = Cookie.GetValue("login_admin");
-            if (useID != null && useID != "")
+            if (useID != null && useID != "" && Cookie.isValidUser(useID, true))
             {
                 base.OnActionExecuting(filterContext);
             }

@@ -250,10 +250,10 @@ namespace peltaRia.Models.Backstage
         }
 
         /// <summary>
-        /// This fills result from one answer sheet. Null parts leave their fields untouched. On a
-        /// reloaded result, the dates, ZhiKang and KangTiIdentity values from the previous save
-        /// therefore remain, and the identification comparison in Calculation uses whatever is
-        /// there.
+        /// This fills result from one answer sheet. Null parts leave their fields untouched, so on a
+        /// reloaded result the dates and ZhiKang values from the previous save remain. A sheet
+        /// without the identification part identifies nothing: its KangTiIdentity values are
+        /// empty.
         /// </summary>
         public void SetValue(Resultspercentage result, AnswerInfoViewModel model)
         {
@@ -306,13 +306,15 @@ namespace peltaRia.Models.Backstage
                 result.ZhiKang2 = new ScoreInfo().GetZhiKangValue("ZhiKang2", model);
                 result.ZhiKang3 = new ScoreInfo().GetZhiKangValue("ZhiKang3", model);
             }
-            // If Part5 is null, the KangTiIdentity fields are not set. They stay null on a new
-            // object and keep the stored text on a reloaded one.
             if(model.Part5!=null)
             {
                 result.KangTiIdentity1 = new ScoreInfo().GetIdentityValue("Identity1", model.Part5);
                 result.KangTiIdentity2 = new ScoreInfo().GetIdentityValue("Identity2", model.Part5);
                 result.KangTiIdentity3 = new ScoreInfo().GetIdentityValue("Identity3", model.Part5);
+            }
+            else
+            {
+                result.KangTiIdentity1 = result.KangTiIdentity2 = result.KangTiIdentity3 = "";
             }
         }
 

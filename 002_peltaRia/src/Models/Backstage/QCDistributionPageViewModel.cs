@@ -69,6 +69,7 @@ namespace peltaRia.Models.Backstage
                     // Both sides are lower-cased, so the keyword matches lab code or company name
                     // regardless of case.
                     users = users.Where(p => p.LabCode.ToLower().Contains(keyWord.ToLower()) || p.CompanyName.ToLower().Contains(keyWord.ToLower()));
+                    PageNavInfo = new PageNavigationViewModel(pageIndex, users.Count(), maxItemInOnePage);
                 }
                 // Page index is 1-based: page 2 with 20 per page skips 20 labs by lab code and
                 // takes the next 20.

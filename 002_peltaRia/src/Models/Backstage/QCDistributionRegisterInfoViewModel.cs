@@ -265,7 +265,7 @@ namespace peltaRia.Models.Backstage
             // Otherwise no score list is built here.
             if (viewModel.IsSubmit)
             {
-                if (qcDistributionViewModel.AnswerJSON != null)
+                if (qcDistributionViewModel != null && qcDistributionViewModel.AnswerJSON != null)
                 {
                     // These are the approved point values for this round. Each item looks up its
                     // own value by FieldName and FieldPatient and takes the first match.
@@ -760,8 +760,8 @@ namespace peltaRia.Models.Backstage
             return entity;
         }
         /// <summary>
-        /// Builds a registration record by copying matching properties from a lab request view. The
-        /// returned record is the mapper's copy, stamped with the current time.
+        /// Fills the stored registration (or a new one) with the matching properties of a lab
+        /// request view, keeping its Id, and stamps it with the current time.
         /// </summary>
         public static QCDistributionRegisterInfo ToEntity(UserRequestViewModel viewModel)
         {
@@ -781,7 +781,9 @@ namespace peltaRia.Models.Backstage
                 entity = new QCDistributionRegisterInfo();
             }
 
-            entity = ClassValueCopier.Mapper<QCDistributionRegisterInfo, UserRequestViewModel>(viewModel);
+            int id = entity.Id;
+            entity = ClassValueCopier.Mapper(entity, viewModel);
+            entity.Id = id;
 
             entity.ModifyTime = DateTime.Now;
 
