@@ -25,6 +25,20 @@ namespace peltaRia.Tests
         }
 
         /// <summary>
+        /// Two points for each scored item and patient of the round.
+        /// </summary>
+        private static void ScoreEachItem(int roundId)
+        {
+            foreach (var field in new[] { "11", "12", "21", "22", "31", "32", "33" })
+            {
+                for (int patient = 1; patient <= 3; patient++)
+                {
+                    Site.Resolve<QCService>().SaveApproval(new ApprovalInfo { QCDistributionID = roundId, FieldName = field, FieldPatient = patient.ToString(), Score = 2 });
+                }
+            }
+        }
+
+        /// <summary>
         /// A round with its reference answers and a point for each item, and the lab's submitted
         /// answers, one of them wrong.
         /// </summary>
@@ -40,13 +54,7 @@ namespace peltaRia.Tests
             };
             var backstage = Site.Controller<BackstageController>();
             backstage.SaveStandAnswerInfo(new QCDistributionRegisterInfoViewModel { QCDistributionId = round.Id, AnswerInfo = answers });
-            foreach (var field in new[] { "11", "12", "21", "22", "31", "32", "33" })
-            {
-                for (int patient = 1; patient <= 3; patient++)
-                {
-                    qc.SaveApproval(new ApprovalInfo { QCDistributionID = round.Id, FieldName = field, FieldPatient = patient.ToString(), Score = 2 });
-                }
-            }
+            ScoreEachItem(round.Id);
             var registration = qc.GetQcDistributionRegisters().Single();
             var sheet = QCDistributionRegisterInfoViewModel.FromEntity(registration);
             sheet.AnswerInfo.Result_11_1 = "cb7_Right112";
@@ -187,13 +195,7 @@ namespace peltaRia.Tests
             };
             backstage.SaveStandAnswerInfo(new QCDistributionRegisterInfoViewModel { QCDistributionId = round.Id, AnswerInfo = reference });
             var qc = Site.Resolve<QCService>();
-            foreach (var field in new[] { "11", "12", "21", "22", "31", "32", "33" })
-            {
-                for (int patient = 1; patient <= 3; patient++)
-                {
-                    qc.SaveApproval(new ApprovalInfo { QCDistributionID = round.Id, FieldName = field, FieldPatient = patient.ToString(), Score = 2 });
-                }
-            }
+            ScoreEachItem(round.Id);
             foreach (var registration in qc.GetQcDistributionRegisters().ToList())
             {
                 var sheet = QCDistributionRegisterInfoViewModel.FromEntity(registration);
