@@ -1,25 +1,37 @@
 using System;
 using System.Linq;
+using System.Text;
 using System.Web;
+using System.Web.Security;
 using PalGain.Core;
 using peltaRia.Data.Domain.Account;
 
 namespace BatchService.Framework.Utility
 {
     /// <summary>
-    /// The login cookies of the current HTTP request.
+    /// The login cookies of the current HTTP request. Save protects the value with the machine
+    /// key for the cookie's name; GetValue gives null for a value that the site did not save.
     /// </summary>
     public static class Cookie
     {
         public static string GetValue(string name)
         {
             var cookie = HttpContext.Current.Request.Cookies[name];
-            return cookie == null ? null : cookie.Value;
+            try
+            {
+                return cookie == null ? null : Encoding.UTF8.GetString(MachineKey.Unprotect(HttpServerUtility.UrlTokenDecode(cookie.Value), name));
+            }
+            catch (Exception)
+            {
+                // Not a value that Save wrote: malformed, altered, or for another name.
+                return null;
+            }
         }
 
         public static void Save(string name, string value, int minutes)
         {
-            HttpContext.Current.Response.Cookies.Add(new HttpCookie(name, value) { Expires = DateTime.Now.AddMinutes(minutes), HttpOnly = true });
+            var data = HttpServerUtility.UrlTokenEncode(MachineKey.Protect(Encoding.UTF8.GetBytes(value), name));
+            HttpContext.Current.Response.Cookies.Add(new HttpCookie(name, data) { Expires = DateTime.Now.AddMinutes(minutes), HttpOnly = true });
         }
 
         public static void Remove(string name)

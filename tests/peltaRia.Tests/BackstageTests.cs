@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using BatchService.Framework.Utility;
 using peltaRia.Controllers;
 using peltaRia.Data.Domain.Account;
 using peltaRia.Data.Domain.Backstage;
@@ -33,8 +34,11 @@ namespace peltaRia.Tests
             var backstage = Site.Controller<BackstageController>();
             Assert.Equal("yzm", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "admin123", Remark = "????" })));
             Assert.Equal("无效的用户名密码!", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "wrong", Remark = code })));
+            Assert.Equal("无效的用户名密码!", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = MD5Helper.MD5Encrypt3("admin123"), Remark = code })));
             Assert.Equal("ok", Site.Json(backstage.DoLogin(new UserInfo { UserNo = "admin", Password = "admin123", Remark = code })));
-            Assert.Equal("1", HttpContext.Current.Response.Cookies["login_admin"].Value);
+            var issued = HttpContext.Current.Response.Cookies["login_admin"];
+            Site.Request().Request.Cookies.Add(issued);
+            Assert.Equal("1", Cookie.GetValue("login_admin"));
         }
 
         [Fact]
@@ -48,16 +52,22 @@ namespace peltaRia.Tests
                 }
             }
             Assert.Null(Invoke<BackstageController>("SetpLab", adminId: "1"));
+            Assert.Contains("/backstage/Login", Invoke<BackstageController>("SetpLab", selfSet: new HttpCookie("login_admin", "1")));
             Assert.Equal("/home/Login", Invoke<UserUIController>("PdfPrint"));
+            Assert.Equal("/home/Login", Invoke<UserUIController>("PdfPrint", selfSet: new HttpCookie("login_user", Site.Lab("QC1").Id.ToString())));
         }
 
         /// <summary>
         /// Posts an empty form to the action through MVC's invoker, with its filters; gives where
-        /// the answer redirects to.
+        /// the answer redirects to. A self-set cookie is sent as it is, not as the login saves it.
         /// </summary>
-        private static string Invoke<T>(string action, string adminId = null) where T : Controller
+        private static string Invoke<T>(string action, string adminId = null, HttpCookie selfSet = null) where T : Controller
         {
             Site.Request(adminId: adminId, contentType: "application/x-www-form-urlencoded", body: new byte[0]);
+            if (selfSet != null)
+            {
+                HttpContext.Current.Request.Cookies.Add(selfSet);
+            }
             var controller = Site.Controller<T>();
             Assert.True(new ControllerActionInvoker().InvokeAction(controller.ControllerContext, action));
             return HttpContext.Current.Response.RedirectLocation;
@@ -74,7 +84,9 @@ namespace peltaRia.Tests
             Assert.IsType<ViewResult>(home.Login(new HomePageViewModel { RequestInfo = new UserRequestInfo { LabLoginName = "QC7", LabPassword = "123456" } }, "????"));
             var result = home.Login(new HomePageViewModel { RequestInfo = new UserRequestInfo { LabLoginName = "QC7", LabPassword = "123456" } }, code);
             Assert.Equal("~/UserUI/Index", ((RedirectResult)result).Url);
-            Assert.Equal(lab.Id.ToString(), HttpContext.Current.Response.Cookies["login_user"].Value);
+            var issued = HttpContext.Current.Response.Cookies["login_user"];
+            Site.Request().Request.Cookies.Add(issued);
+            Assert.Equal(lab.Id.ToString(), Cookie.GetValue("login_user"));
         }
 
         [Fact]
@@ -161,6 +173,7 @@ namespace peltaRia.Tests
             Site.Controller<BackstageController>().ImportLabs(round1.Id, round2.Id);
             var labs = Site.Resolve<QCService>().GetId(round2.Id).QCDistributionRegisters.Select(p => p.LabInfo.LabCode).OrderBy(p => p);
             Assert.Equal(new[] { "QC1", "QC2" }, labs);
+            Assert.IsType<HttpNotFoundResult>(Site.Controller<BackstageController>().ImportLabs(round1.Id, round2.Id + 100));
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using peltaRia.Data.Domain.Account;
 using peltaRia.Models.Backstage;
 using peltaRia.Models.Home;
 using peltaRia.Service.Account;
+using peltaRia.Service.QC;
 using Xunit;
 
 namespace peltaRia.Tests
@@ -40,7 +41,7 @@ namespace peltaRia.Tests
         [Fact]
         public void Saved_answers_come_back_on_the_answer_sheet()
         {
-            var round = Site.Round("2017-1", lab);
+            var round = Site.Round("2017-1", lab, Site.Lab("QC2"));
             var ui = Site.Controller<UserUIController>();
             var sheet = (ShowPageViewModel)((ViewResult)ui.ShowPage(round.Id)).Model;
             sheet.RegInfo.AnswerInfo.Result_11_1 = "A";
@@ -53,6 +54,12 @@ namespace peltaRia.Tests
             Assert.Equal("2017-03-02", again.RegInfo.AnswerInfo.Part1.RevDate);
             Assert.True(again.RegInfo.IsSubmit);
             Assert.Equal("2017-1", ((ShowPageViewModel)((ViewResult)ui.Process()).Model).RegList.Single().QCDistributionNo);
+
+            var qc = Site.Resolve<QCService>();
+            var other = QCDistributionRegisterInfoViewModel.FromEntity(qc.GetQcDistributionRegisters().Single(p => p.LabId != lab.Id));
+            other.AnswerInfo.Result_11_1 = "B";
+            Assert.Equal("no", Site.Json(ui.saveAnswerInfo(other)));
+            Assert.Null(qc.GetQcDistributionRegister(other.Id).AnswerJSON);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.SessionState;
+using BatchService.Framework.Utility;
 using PalGain.Core;
 using peltaRia.Data.Domain.Account;
 using peltaRia.Data.Domain.Backstage;
@@ -117,15 +118,21 @@ namespace peltaRia.Tests
             var context = new HttpContext(worker);
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            // The login cookies as the site's login saves them.
             if (labId != null)
             {
-                context.Request.Cookies.Add(new HttpCookie("login_user", labId));
+                Cookie.Save("login_user", labId, 60);
             }
             if (adminId != null)
             {
-                context.Request.Cookies.Add(new HttpCookie("login_admin", adminId));
+                Cookie.Save("login_admin", adminId, 60);
             }
-            HttpContext.Current = context;
+            foreach (var name in context.Response.Cookies.AllKeys)
+            {
+                context.Request.Cookies.Add(context.Response.Cookies[name]);
+            }
+            context.Response.Cookies.Clear();
             return context;
         }
 
