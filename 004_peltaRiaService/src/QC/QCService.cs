@@ -1120,10 +1120,13 @@ namespace peltaRia.Service.QC
             {
                 if (qcDistribution.QCDistributionRegisters != null && qcDistribution.QCDistributionRegisters.Count > 0)
                 {
-                    qcDistribution.QCDistributionRegisters.ToList().ForEach(x =>
+                    if (qcDistribution.QCDistributionRegisters.Count > 0)
                     {
-                        DeleteQcDistributionRegister(x);
-                    });
+                        qcDistribution.QCDistributionRegisters.ToList().ForEach(x =>
+                        {
+                            DeleteQcDistributionRegister(x);
+                        });
+                    }
                 }
                 qcDistribution.QCDistributionRegisters?.Clear();
                 _qcDistributions.Delete(qcDistribution);
