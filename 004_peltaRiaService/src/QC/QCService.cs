@@ -1120,13 +1120,10 @@ namespace peltaRia.Service.QC
             {
                 if (qcDistribution.QCDistributionRegisters != null && qcDistribution.QCDistributionRegisters.Count > 0)
                 {
-                    if (qcDistribution.QCDistributionRegisters.Count > 0)
+                    qcDistribution.QCDistributionRegisters.ToList().ForEach(x =>
                     {
-                        qcDistribution.QCDistributionRegisters.ToList().ForEach(x =>
-                        {
-                            DeleteQcDistributionRegister(x);
-                        });
-                    }
+                        DeleteQcDistributionRegister(x);
+                    });
                 }
                 qcDistribution.QCDistributionRegisters?.Clear();
                 _qcDistributions.Delete(qcDistribution);
