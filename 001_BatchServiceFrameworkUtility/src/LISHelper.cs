@@ -22,7 +22,7 @@ namespace BatchService.Framework.Utility
 
             for (int i = 0; i < length; i++)
             {
-                ascNumber = (int)sourceText.Substring(i, 1)[0];
+                ascNumber = sourceText[i];
                 result = (ascNumber * 13) % 256 + modulus;
                 EncryptionString += ((char)result).ToString();
                 modulus = (ascNumber * 13) / 256;
@@ -34,7 +34,7 @@ namespace BatchService.Framework.Utility
             EncryptionString = "";
             for (int i = 0; i < length; i++)
             {
-                ascNumber = (int)sourceText.Substring(i, 1)[0];
+                ascNumber = sourceText[i];
                 result = ascNumber / 16 + 64;
                 EncryptionString += ((char)result).ToString();
                 result = ascNumber % 16 + 64;
@@ -156,7 +156,7 @@ namespace BatchService.Framework.Utility
                                                 string instrument = "", string sampleDate = "", string sampleNo = "", int topNumber = 0)
         {
             string sql = "";
-            string toNumber = "";
+            string topClause = "";
 
             switch (queryActionType)
             {
@@ -206,10 +206,10 @@ namespace BatchService.Framework.Utility
                     break;
                 case LISHelper.SampleQueryActionType.UnSendSampleInfo:
                     // SQL Server allows ORDER BY in a derived table only together with TOP.
-                    toNumber = " top 100 percent";
+                    topClause = " top 100 percent";
                     if (topNumber > 0)
                     {
-                        toNumber = " top " + topNumber.ToString();
+                        topClause = " top " + topNumber.ToString();
                     }
                     sql = string.Format(@"select * from (SELECT {0} a.*,b.INSTRUMENT_KIND,b.INSTRUMENT_NAME FROM TB_CURRENT_SAMPLE_INFO a " +
                         " INNER JOIN TB_INSTRUMENT_LIST b ON a.INSTRUMENT=b.INSTRUMENT_CODE" +
@@ -225,18 +225,18 @@ namespace BatchService.Framework.Utility
         " INNER JOIN TB_INSTRUMENT_LIST b ON a.INSTRUMENT=b.INSTRUMENT_CODE" +
         " WHERE 1=1 " +
         " AND a.VALIDATE_FLAG='2' AND a.SendFlag<0 and " +
-        " (a.BARCODE is not null and a.BARCODE<>'') and a.SAMPLE_DATE>=getdate()-30 order by a.sample_date desc,a.sendtime asc) cc ", toNumber, sampleDate, DateTime.Today.AddDays(-3));
+        " (a.BARCODE is not null and a.BARCODE<>'') and a.SAMPLE_DATE>=getdate()-30 order by a.sample_date desc,a.sendtime asc) cc ", topClause, sampleDate, DateTime.Today.AddDays(-3));
                     break;
                 case LISHelper.SampleQueryActionType.CanceledSampleInfo:
                     if (topNumber > 0)
                     {
-                        toNumber = " top " + topNumber.ToString();
+                        topClause = " top " + topNumber.ToString();
                     }
                     sql = string.Format(@"SELECT {0} a.*,b.INSTRUMENT_KIND,b.INSTRUMENT_NAME FROM TB_CURRENT_SAMPLE_INFO a" +
                         " INNER JOIN TB_INSTRUMENT_LIST b ON a.INSTRUMENT=b.INSTRUMENT_CODE  " +
         " WHERE a.SAMPLE_DATE=@p0 " +
         " AND a.VALIDATE_FLAG='1' AND (a.SendFlag =-2) and " +
-        " (a.ORDER_NO is not null and a.ORDER_NO<>'')", toNumber);
+        " (a.ORDER_NO is not null and a.ORDER_NO<>'')", topClause);
                     break;
                 case LISHelper.SampleQueryActionType.TB_INSTRUMENT_LIST:
                     sql = @"SELECT * from TB_INSTRUMENT_LIST a WHERE a.INSTRUMENT_CODE=@p1";
@@ -338,7 +338,7 @@ namespace BatchService.Framework.Utility
                     }
                     //取TB_ITEM_LIMITS
                     sql = "";
-                    string sql5 = "SELECT * FROM TB_ITEM_LIMITS where 1=1 " +
+                    string limitsSql = "SELECT * FROM TB_ITEM_LIMITS where 1=1 " +
         " and INSTRUMENT=@p0 and ITEM_CODE=@p1 ";
                     if (StringHelper.GetString(row["IS_GENDER"]) == "Y" && !string.IsNullOrEmpty(gender))
                     {
@@ -358,7 +358,7 @@ namespace BatchService.Framework.Utility
                     }
                     if (!string.IsNullOrEmpty(sql))
                     {
-                        sql = sql5 + sql;
+                        sql = limitsSql + sql;
                         LogHelper.Debug("取参考值SQL:" + sql);
                         DataTable table2 = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, instrument, itemCode, gender, age, sampletype, diagnose).Tables[0];
                         if (table2.Rows.Count > 0)
@@ -407,10 +407,7 @@ namespace BatchService.Framework.Utility
 
         public string GetTestItemesByFeeItemCode(string lisConnString, string instrument = "", string FeeItemCode = "")
         {
-            string sql = "";
-
-
-            sql = @"SELECT * FROM TB_FEEITEM_VS_REPORTITEM a " +
+            string sql = @"SELECT * FROM TB_FEEITEM_VS_REPORTITEM a " +
 " WHERE a.INSTRUMENT=@p0 AND a.FEEITEM_NO=@p1";
             DataTable table = SqlHelper.ExecuteDataset(lisConnString, CommandType.Text, sql, instrument, FeeItemCode).Tables[0];
             if (table.Rows.Count == 0)
@@ -423,10 +420,10 @@ namespace BatchService.Framework.Utility
 
         public void TransferResultToLABRESULT(string lisConnString, string instrument = "", string sampleDate = "", string sampleNo = "")
         {
-            string times = ExecuteSampleQueryAction(lisConnString, LISHelper.SampleQueryActionType.TB_INSTRUMENT_LIST, instrument);
-            JArray jontime = JsonConvert.DeserializeObject(times) as JArray;
+            string instrumentJson = ExecuteSampleQueryAction(lisConnString, LISHelper.SampleQueryActionType.TB_INSTRUMENT_LIST, instrument);
+            JArray instruments = JsonConvert.DeserializeObject(instrumentJson) as JArray;
             //通道类型
-            if (StringHelper.GetString(jontime[0]["INSTRUMENT_KIND"]).ToUpper() == "XJ")
+            if (StringHelper.GetString(instruments[0]["INSTRUMENT_KIND"]).ToUpper() == "XJ")
             {
                 string sql = @"delete FROM TB_LABRESULTXJ " +
 " WHERE instrument=@p0 AND sample_no=@p1 AND sample_date=@p2";
