@@ -25,8 +25,8 @@ namespace peltaRia.Service
         public double Z_2 { get; set; }
         public double Z_3 { get; set; }
         public double Z_4 { get; set; }
-        public double a { get; set; }
-        public double S { get; set; }
+        public double StandardDeviation { get; set; }
+        public double Mean { get; set; }
         public double AllScore { get; set; }
         public double SatisfiedScore { get; set; }
 
@@ -57,24 +57,23 @@ namespace peltaRia.Service
                 }
             });
             var arr = s.Select(p => p.SumScore).ToArray();
-            // a holds the standard deviation and S the mean of the summed scores.
-            a = ArrayStatistics.StandardDeviation(arr);
-            S = ArrayStatistics.Mean(arr);
-            LogHelper.Debug($"当前ProjectId:{this._projectId},中位数:{this.a},平均分:{S}");
+            StandardDeviation = ArrayStatistics.StandardDeviation(arr);
+            Mean = ArrayStatistics.Mean(arr);
+            LogHelper.Debug($"当前ProjectId:{this._projectId},标准差:{this.StandardDeviation},平均分:{Mean}");
             // The thresholds lie one, two and three deviations above the mean; mean 80 with
             // deviation 5 gives 85, 90 and 95.
-            Z_1 = this.a + this.S;
-            Z_2 = 2 * this.a + this.S;
-            Z_3 = 3 * this.a + this.S;
+            Z_1 = this.StandardDeviation + this.Mean;
+            Z_2 = 2 * this.StandardDeviation + this.Mean;
+            Z_3 = 3 * this.StandardDeviation + this.Mean;
             LogHelper.Debug($"当前Z=1:{this.Z_1},Z=2:{Z_2},Z=3:{Z_3}");
             s.ForEach(score => 
             {
                 // Scores at or below the mean get 0. Above it the value is the distance in
                 // deviations, so 90 with mean 80 and deviation 5 gives 2.
-                if (score.SumScore - this.S <= 0)
+                if (score.SumScore - this.Mean <= 0)
                     score.ZValueScore = 0;
                 else
-                    score.ZValueScore = (Math.Abs(score.SumScore - this.S) / this.a);
+                    score.ZValueScore = (Math.Abs(score.SumScore - this.Mean) / this.StandardDeviation);
                 // The rating is 0 up to Z_2, 2 from Z_3 on, and 1 between; with 90 and 95 as
                 // thresholds, a sum of 92 rates 1.
                 if (score.SumScore <= this.Z_2)

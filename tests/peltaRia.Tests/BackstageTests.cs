@@ -171,7 +171,7 @@ namespace peltaRia.Tests
             var round1 = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
             var round2 = Site.Round("2017-2", Site.Lab("QC3"));
             Site.Controller<BackstageController>().ImportLabs(round1.Id, round2.Id);
-            var labs = Site.Resolve<QCService>().GetId(round2.Id).QCDistributionRegisters.Select(p => p.LabInfo.LabCode).OrderBy(p => p);
+            var labs = Site.Resolve<QCService>().GetQcDistribution(round2.Id).QCDistributionRegisters.Select(p => p.LabInfo.LabCode).OrderBy(p => p);
             Assert.Equal(new[] { "QC1", "QC2" }, labs);
             Assert.IsType<HttpNotFoundResult>(Site.Controller<BackstageController>().ImportLabs(round1.Id, round2.Id + 100));
         }
@@ -212,7 +212,7 @@ namespace peltaRia.Tests
         {
             var round = Site.Round("2017-1", Site.Lab("QC1"), Site.Lab("QC2"));
             Site.Lab("QC3");
-            var template = Site.Resolve<AccountService>().MenusId(18);
+            var template = Site.Resolve<AccountService>().GetMenu(18);
             Site.Controller<BackstageController>().SeveEmileMass(new EmileMassViewModel { QCId = round.Id, Menus = template });
             Assert.Equal(new[] { "QC1@lab.test", "QC2@lab.test" }, Site.Queued().Select(p => p.EmileName).OrderBy(p => p));
 
@@ -257,7 +257,7 @@ namespace peltaRia.Tests
             var backstage = Site.Controller<BackstageController>();
             var page = (ShowPageViewModel)Site.Json(backstage.DoSubmitAll(round.Id));
             Assert.All(page.RegList, p => Assert.True(p.IsSubmit));
-            Assert.True(Site.Resolve<QCService>().GetId(round.Id).IsAllSubmit);
+            Assert.True(Site.Resolve<QCService>().GetQcDistribution(round.Id).IsAllSubmit);
 
             var sheet = ((ShowPageViewModel)Site.Json(backstage.GetPaperContent(round.Id, page.RegList[0].LabId))).RegInfo;
             sheet.IsSubmit = false;
@@ -309,7 +309,7 @@ namespace peltaRia.Tests
             Site.Request(contentType: "multipart/form-data; boundary=X", body: System.Text.Encoding.ASCII.GetBytes(body));
             System.IO.Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/files"));
             Site.Controller<BackstageController>().FileUpload(template.Id.ToString());
-            Assert.Equal("timp" + template.Id + ".doc", Site.Resolve<AccountService>().MenusId(template.Id).Contents);
+            Assert.Equal("timp" + template.Id + ".doc", Site.Resolve<AccountService>().GetMenu(template.Id).Contents);
 
             Site.Request();
             try { Site.Controller<BackstageController>().DownloadFile(template.Contents); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }

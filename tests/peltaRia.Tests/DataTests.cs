@@ -48,7 +48,7 @@ namespace peltaRia.Tests
             Assert.True(registration.Id > 0);
             Assert.Same(lab, registration.LabInfo);
             Assert.Same(round, qc.GetQcDistributionRegister(registration.Id).QCDistributionInfo);
-            Assert.Contains(registration, qc.GetId(round.Id).QCDistributionRegisters);
+            Assert.Contains(registration, qc.GetQcDistribution(round.Id).QCDistributionRegisters);
             Assert.Contains(registration, accounts.UserRequestInfo(lab.Id).QCDistributionRegisterInfos);
 
             qc.DeleteQcDistributionRegister(registration);

@@ -24,7 +24,7 @@ namespace peltaRia.Tests
         private static EmileInfo SendOne()
         {
             var mail = new EmileInfo { EmileName = "QC1@lab.test", Title = "审核通过 QC1", Boody = "密码 578047", Type = 12, SendOutDatetime = DateTime.Now };
-            Site.Resolve<AccountService>().InserEmilinfo(mail);
+            Site.Resolve<AccountService>().InsertEmileInfo(mail);
             Site.Resolve<SendEmailTaskService>().Execute();
             for (int i = 0; i < 100 && mail.EmileState == 0 && mail.Column1 == null; i++)
             {

@@ -107,7 +107,7 @@ namespace peltaRia.Controllers
         public ActionResult UpdatePwd(UserInfo info)
         {
             info.Password = MD5Helper.MD5Encrypt3(info.Password);
-            m_AccountService.UpdeteUser(info);
+            m_AccountService.UpdateUser(info);
             return Json("ok");
         }
 
@@ -597,7 +597,7 @@ namespace peltaRia.Controllers
             {
                 Directory.CreateDirectory(tmpPath);
             }
-            var destFileName = this._qcService.GetPDFFromEMS(path, labInfoId, qcDistributionId);
+            var destFileName = this._qcService.GetReportImage(path, labInfoId, qcDistributionId);
 
             FileInfo fileInfo = new FileInfo(destFileName);
             System.IO.File.Copy(destFileName, Path.Combine(tmpPath, fileInfo.Name), true);
@@ -619,7 +619,7 @@ namespace peltaRia.Controllers
                 Directory.CreateDirectory(tmpPath);
             }
 
-            var destFileName = this._qcService.GetPDFFromEMS(path, labInfoId, qcDistributionId);
+            var destFileName = this._qcService.GetReportImage(path, labInfoId, qcDistributionId);
 
             FileInfo fileInfo = new FileInfo(destFileName);
             System.IO.File.Copy(destFileName, Path.Combine(tmpPath, fileInfo.Name), true);
@@ -646,7 +646,7 @@ namespace peltaRia.Controllers
 
             // 发信 
             var emailInfo = new EmileInfo() { Boody = emailBody, Type = int.Parse(tmpLetterInfo.Category), Explain = tmpLetterInfo.Title, EmileName = labInfo.ManagerEmail, Title = tmpLetterInfo.Title, SendOutDatetime = DateTime.Now };
-            this.m_AccountService.InserEmilinfo(emailInfo);
+            this.m_AccountService.InsertEmileInfo(emailInfo);
 
 
 
@@ -849,7 +849,7 @@ namespace peltaRia.Controllers
             peltaRia.Data.Domain.Backstage.Menus info = new peltaRia.Data.Domain.Backstage.Menus();
             if (!string.IsNullOrEmpty(MenuId))
             {
-                var resuailt = m_AccountService.MenusId(Convert.ToInt32(MenuId));
+                var resuailt = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
                 if (resuailt != null)
                 {
                     info = resuailt;
@@ -907,7 +907,7 @@ namespace peltaRia.Controllers
             peltaRia.Data.Domain.Backstage.Menus info = new peltaRia.Data.Domain.Backstage.Menus();
             if (!string.IsNullOrEmpty(MenuId))
             {
-                var resuailt = m_AccountService.MenusId(Convert.ToInt32(MenuId));
+                var resuailt = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
                 if (resuailt != null)
                 {
                     info = resuailt;
@@ -924,7 +924,7 @@ namespace peltaRia.Controllers
             {
                 info.Url = "管理员";
                 info.Category = "4";
-                var resuailt = m_AccountService.MenusId(Convert.ToInt32(MenuId));
+                var resuailt = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
                 if (resuailt != null)
                 {
                     info = resuailt;
@@ -938,7 +938,7 @@ namespace peltaRia.Controllers
         {
             if (!string.IsNullOrEmpty(Id))
             {
-                var info = m_AccountService.MenusId(Convert.ToInt32(Id));
+                var info = m_AccountService.GetMenu(Convert.ToInt32(Id));
                 if (info != null)
                 {
                     m_AccountService.DeleteMenu(info);
@@ -1591,7 +1591,7 @@ namespace peltaRia.Controllers
             if (info != null)
             {
                 peltaRia.Data.Domain.Backstage.EmileInfo infos = new EmileInfo();
-                peltaRia.Data.Domain.Backstage.Menus menus = m_AccountService.MenusId(12);
+                peltaRia.Data.Domain.Backstage.Menus menus = m_AccountService.GetMenu(12);
                 StringOperation stringOperation = new StringOperation();
                 string Bdoy = stringOperation.StringContents(info, null, menus.Contents);
                 if (stringOperation.Contains(menus.Url, "管理员"))
@@ -1603,7 +1603,7 @@ namespace peltaRia.Controllers
                     infos1.Type = menus.Id;
                     infos1.Explain = menus.Title;
                     infos1.SendOutDatetime = DateTime.Now;
-                    m_AccountService.InserEmilinfo(infos1);
+                    m_AccountService.InsertEmileInfo(infos1);
                 }
                 if (stringOperation.Contains(menus.Url, "操作人"))
                 {
@@ -1614,7 +1614,7 @@ namespace peltaRia.Controllers
                     infos1.Type = menus.Id;
                     infos1.Explain = menus.Title;
                     infos1.SendOutDatetime = DateTime.Now;
-                    m_AccountService.InserEmilinfo(infos1);
+                    m_AccountService.InsertEmileInfo(infos1);
                 }
                 if (stringOperation.Contains(menus.Url, "负责人"))
                 {
@@ -1625,7 +1625,7 @@ namespace peltaRia.Controllers
                     infos1.Type = menus.Id;
                     infos1.Explain = menus.Title;
                     infos1.SendOutDatetime = DateTime.Now;
-                    m_AccountService.InserEmilinfo(infos1);
+                    m_AccountService.InsertEmileInfo(infos1);
                 }
             }
 
@@ -1659,7 +1659,7 @@ namespace peltaRia.Controllers
                 path = "../files/" + newName;
                 var filepath = Server.MapPath("~/files/" + newName);
                 LogHelper.Debug("文件路径;" + filepath);
-                var menu = this.m_AccountService.MenusId(int.Parse(id));
+                var menu = this.m_AccountService.GetMenu(int.Parse(id));
                 menu.Contents = newName;
                 this.m_AccountService.UpdateMenu(menu);
                 file.SaveAs(filepath);
@@ -1728,7 +1728,7 @@ namespace peltaRia.Controllers
             var model = EmileMassViewModel.GetEmileMassViewModel(pageIndex, QCId, ProjectId, LabName, Province1);
 
             model.CurrentPageIndex = pageIndex;
-            model.Menus = m_AccountService.MenusId(18);
+            model.Menus = m_AccountService.GetMenu(18);
             return View(model);
         }
 
@@ -1753,7 +1753,7 @@ namespace peltaRia.Controllers
                         infos1.Type = info.Menus.Id;
                         infos1.Explain = info.Menus.Title;
                         infos1.SendOutDatetime = DateTime.Now;
-                        m_AccountService.InserEmilinfo(infos1);
+                        m_AccountService.InsertEmileInfo(infos1);
                     }
                     if (stringOperation.Contains(info.Menus.Url, "操作人"))
                     {
@@ -1764,7 +1764,7 @@ namespace peltaRia.Controllers
                         infos1.Type = info.Menus.Id;
                         infos1.Explain = info.Menus.Title;
                         infos1.SendOutDatetime = DateTime.Now;
-                        m_AccountService.InserEmilinfo(infos1);
+                        m_AccountService.InsertEmileInfo(infos1);
                     }
                     if (stringOperation.Contains(info.Menus.Url, "负责人"))
                     {
@@ -1775,7 +1775,7 @@ namespace peltaRia.Controllers
                         infos1.Type = info.Menus.Id;
                         infos1.Explain = info.Menus.Title;
                         infos1.SendOutDatetime = DateTime.Now;
-                        m_AccountService.InserEmilinfo(infos1);
+                        m_AccountService.InsertEmileInfo(infos1);
                     }
                 });
             }

@@ -69,7 +69,7 @@ namespace peltaRia.Controllers
         {
             var entity = EmeilInfoModel.FormEntity(info);
             entity.SendOutDatetime = DateTime.Now;
-            m_AccountService.InserEmilinfo(entity);
+            m_AccountService.InsertEmileInfo(entity);
             return Json("ok");
         }
 

@@ -36,17 +36,17 @@ namespace peltaRia.Service.Account
 
         public string GetCurrentMaxLabCode()
         {
-            List<string> cc = this.GetAllUserRequestInfoQueryable().Where(p => string.IsNullOrEmpty(p.LabCode) == false).ToList().Select(p=>p.LabCode.ToLower().Replace("Lab".ToLower(), "").Replace("QC".ToLower(), "")).ToList();
+            List<string> labNumbers = this.GetAllUserRequestInfoQueryable().Where(p => string.IsNullOrEmpty(p.LabCode) == false).ToList().Select(p=>p.LabCode.ToLower().Replace("Lab".ToLower(), "").Replace("QC".ToLower(), "")).ToList();
             int maxValue = 0;
-            cc.ForEach(x =>
+            labNumbers.ForEach(x =>
              {
-                 int a = 0;
-                 int.TryParse(x, out a);
-                 if (a > 0)
+                 int number = 0;
+                 int.TryParse(x, out number);
+                 if (number > 0)
                  {
-                     if (a > maxValue)
+                     if (number > maxValue)
                      {
-                         maxValue = a;
+                         maxValue = number;
                      }
                  }
              }
@@ -58,24 +58,23 @@ namespace peltaRia.Service.Account
             UserRequestInfo oriLabEntity = PalGainEngine.Instance.Resolve<AccountService>().GetAllUserRequestInfoQueryable().FirstOrDefault(p=>p.Id==oriLabId);
             UserRequestInfo targetLabEntity = PalGainEngine.Instance.Resolve<AccountService>().GetAllUserRequestInfoQueryable().FirstOrDefault(p => p.Id == targetLab.Id);
 
-            UserRequestInfo ddd = targetLab;
-            oriLabEntity.LabName = ddd.LabName;
-            oriLabEntity.CompanyName = ddd.CompanyName;
-            oriLabEntity.ManagerEmail = ddd.ManagerEmail;
-            oriLabEntity.ManagerFax = ddd.ManagerFax;
-            oriLabEntity.ManagerMobile = ddd.ManagerMobile;
-            oriLabEntity.ManagerName = ddd.ManagerName;
-            oriLabEntity.ManagerPhone = ddd.ManagerPhone;
-            oriLabEntity.OperatorEmail = ddd.OperatorEmail;
-            oriLabEntity.OperatorFax = ddd.OperatorFax;
-            oriLabEntity.OperatorMobile = ddd.OperatorMobile;
-            oriLabEntity.OperatorName = ddd.OperatorName;
-            oriLabEntity.OperatorPhone = ddd.OperatorPhone;
-            oriLabEntity.Address = ddd.Address;
-            oriLabEntity.PostCode = ddd.PostCode;
-            oriLabEntity.Province = ddd.Province;
-            oriLabEntity.City = ddd.City;
-            oriLabEntity.District = ddd.District;
+            oriLabEntity.LabName = targetLab.LabName;
+            oriLabEntity.CompanyName = targetLab.CompanyName;
+            oriLabEntity.ManagerEmail = targetLab.ManagerEmail;
+            oriLabEntity.ManagerFax = targetLab.ManagerFax;
+            oriLabEntity.ManagerMobile = targetLab.ManagerMobile;
+            oriLabEntity.ManagerName = targetLab.ManagerName;
+            oriLabEntity.ManagerPhone = targetLab.ManagerPhone;
+            oriLabEntity.OperatorEmail = targetLab.OperatorEmail;
+            oriLabEntity.OperatorFax = targetLab.OperatorFax;
+            oriLabEntity.OperatorMobile = targetLab.OperatorMobile;
+            oriLabEntity.OperatorName = targetLab.OperatorName;
+            oriLabEntity.OperatorPhone = targetLab.OperatorPhone;
+            oriLabEntity.Address = targetLab.Address;
+            oriLabEntity.PostCode = targetLab.PostCode;
+            oriLabEntity.Province = targetLab.Province;
+            oriLabEntity.City = targetLab.City;
+            oriLabEntity.District = targetLab.District;
 
 
 
@@ -84,7 +83,7 @@ namespace peltaRia.Service.Account
 
 
         }
-        public void InserEmilinfo(EmileInfo info)
+        public void InsertEmileInfo(EmileInfo info)
         {
             this._EmileInfo.Insert(info);
         }
@@ -123,7 +122,7 @@ namespace peltaRia.Service.Account
             return this._users.GetById(id);
         }
 
-        public void UpdeteUser(UserInfo info)
+        public void UpdateUser(UserInfo info)
         {
             UserInfo oridinfo = _users.GetById(info.Id);
             if (oridinfo != null) {
@@ -198,10 +197,10 @@ namespace peltaRia.Service.Account
 
         public void DeleteUserRequestInfo(int Id)
         {
-            UserRequestInfo UserRequestInfos = this._UserRequestInfo.Table.FirstOrDefault(p => p.Id == Id);
-            if (UserRequestInfos != null)
+            UserRequestInfo info = this._UserRequestInfo.Table.FirstOrDefault(p => p.Id == Id);
+            if (info != null)
             {
-                 this._UserRequestInfo.Delete(UserRequestInfos);
+                 this._UserRequestInfo.Delete(info);
 
             }
         }
@@ -213,9 +212,9 @@ namespace peltaRia.Service.Account
             return this._Menusinfo.Table.ToList();
         }
 
-        public Menus MenusId(int  ID)
+        public Menus GetMenu(int id)
         {
-            return this._Menusinfo.GetById(ID);
+            return this._Menusinfo.GetById(id);
         }
         public void InsertMenu(Menus info)
         {

@@ -48,7 +48,7 @@ namespace peltaRia.Service.Common
         {
             return int.Parse(ConfigurationManager.AppSettings["ImageHeight"].ToString());
         }
-        public static int BarocdeStringLeft(this Consts obj)
+        public static int BarcodeStringLeft(this Consts obj)
         {
             return int.Parse(ConfigurationManager.AppSettings["BarocdeStringLeft"].ToString());
         }

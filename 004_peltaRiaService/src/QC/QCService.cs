@@ -1012,17 +1012,16 @@ namespace peltaRia.Service.QC
         /// This does not send anything. It queues an EmileInfo record stamped with the current
         /// time, with the recipient stored in EmileName and the template Id in Type.
         /// </summary>
-        public void SendMail(Menus ent, string cc, string body)
+        public void SendMail(Menus ent, string recipient, string body)
         {
-            StringOperation so = new StringOperation();
             EmileInfo ei = new EmileInfo();
             ei.Boody = body;
-            ei.EmileName = cc;
+            ei.EmileName = recipient;
             ei.Title = ent.Name;
             ei.Type = ent.Id;
             ei.Explain = ent.Title;
             ei.SendOutDatetime = DateTime.Now;
-            _accountService.InserEmilinfo(ei);
+            _accountService.InsertEmileInfo(ei);
         }
 
         /// <summary>
@@ -1032,24 +1031,24 @@ namespace peltaRia.Service.QC
         /// <param name="regInfo"></param>
         public void SendMail(UserRequestInfo labInfo, QCDistributionRegisterInfo regInfo, int mailTemplateId)
         {
-            Menus ent = _accountService.MenusId(mailTemplateId);
+            Menus ent = _accountService.GetMenu(mailTemplateId);
             StringOperation strProcessor = new StringOperation();
             var body = strProcessor.StringContents(labInfo, regInfo, ent.Contents);
-            var cc = "";
+            var recipient = "";
             if (strProcessor.Contains(ent.Url, "管理员"))
             {
-                cc = "admin@qc-center.example";
+                recipient = "admin@qc-center.example";
             }
             if (strProcessor.Contains(ent.Url, "操作人"))
             {
-                cc = labInfo.OperatorEmail;
+                recipient = labInfo.OperatorEmail;
             }
             if (strProcessor.Contains(ent.Url, "负责人"))
             {
-                cc = labInfo.ManagerEmail;
+                recipient = labInfo.ManagerEmail;
 
             }
-            SendMail(ent, cc, body);
+            SendMail(ent, recipient, body);
 
         }
         /// <summary>
@@ -1103,7 +1102,7 @@ namespace peltaRia.Service.QC
                 _qcDistributions.Update(qcDistribution);
         }
 
-        public QCDistribution GetId(int id)
+        public QCDistribution GetQcDistribution(int id)
         {
             return _qcDistributions.GetById(id);
 
@@ -1181,7 +1180,7 @@ namespace peltaRia.Service.QC
         /// <param name="labInfoId"></param>
         /// <param name="qcDistInfoId"></param>
         /// <returns>返回图片文件的路径</returns>
-        public string GetPDFFromEMS(string rdlcFile, int labInfoId, int qcDistInfoId)
+        public string GetReportImage(string rdlcFile, int labInfoId, int qcDistInfoId)
         {
             var labInfo = _accountService.GetUserRequestInfoQueryable().FirstOrDefault(p => p.Id == labInfoId);
             var qcDistribution = GetQcDistributions().FirstOrDefault(p => p.Id == qcDistInfoId);
@@ -1189,7 +1188,7 @@ namespace peltaRia.Service.QC
 
 
             // Page size and margins for the rendered report come from Consts.
-            BatchService.Framework.Utility.EMFPrinter pp = new EMFPrinter(rdlcFile, Consts.Instance.EMFWidth(), Consts.Instance.EMFHeight(), Consts.Instance.EMFTop(), Consts.Instance.EMFLeft(), Consts.Instance.EMFBottom(), Consts.Instance.EMFRight());
+            EMFPrinter printer = new EMFPrinter(rdlcFile, Consts.Instance.EMFWidth(), Consts.Instance.EMFHeight(), Consts.Instance.EMFTop(), Consts.Instance.EMFLeft(), Consts.Instance.EMFBottom(), Consts.Instance.EMFRight());
 
             // These column names must match the fields of the report's DataSet1. ProjectName
             // receives the numeric ProjectId.
@@ -1211,11 +1210,11 @@ namespace peltaRia.Service.QC
             drMain["LabCode"] = labInfo.LabCode;
             drMain["ProjectName"] = registerInfo.ProjectId;
             dtMain.Rows.Add(drMain);
-            pp.AddDataSource("DataSet1", dtMain);
+            printer.AddDataSource("DataSet1", dtMain);
 
             System.IO.Stream stream = new MemoryStream(
-               pp.Print(
-               BatchService.Framework.Utility.EMFPrinter.PrintType.PdfFile));
+               printer.Print(
+               EMFPrinter.PrintType.PdfFile));
             if (stream == null)
             {
                 return "";
@@ -1259,7 +1258,7 @@ namespace peltaRia.Service.QC
             mf.Dispose();
             stream.Dispose();
 
-            pp.Dispose();
+            printer.Dispose();
             return tempJpegFile;
         }
     }

@@ -69,7 +69,7 @@ namespace peltaRia.Models.Backstage
                     var Userliet = new List<UserRequestInfoModel>();
                     // Each register row of the round becomes one entry, so a lab registered twice
                     // in the round appears twice.
-                    var QCDistributionRegisterInfo = PalGainEngine.Instance.Resolve<QCService>().GetId(int.Parse(QCId)).QCDistributionRegisters;
+                    var QCDistributionRegisterInfo = PalGainEngine.Instance.Resolve<QCService>().GetQcDistribution(int.Parse(QCId)).QCDistributionRegisters;
                     QCDistributionRegisterInfo.ForEach(info =>
                     {
                         Userliet.Add(UserRequestInfoModel.FromEntity(info.LabInfo));
@@ -178,7 +178,7 @@ namespace peltaRia.Models.Backstage
                 {
                     emileMassViewModel.QCId = int.Parse(QCId);
                     var Userliet = new List<UserRequestInfoModel>();
-                    var QCDistributionRegisterInfo = PalGainEngine.Instance.Resolve<QCService>().GetId(int.Parse(QCId)).QCDistributionRegisters;
+                    var QCDistributionRegisterInfo = PalGainEngine.Instance.Resolve<QCService>().GetQcDistribution(int.Parse(QCId)).QCDistributionRegisters;
                     QCDistributionRegisterInfo.ForEach(info =>
                     {
                         Userliet.Add(UserRequestInfoModel.FromEntity(info.LabInfo));
