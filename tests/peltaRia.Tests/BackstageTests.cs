@@ -94,12 +94,12 @@ namespace peltaRia.Tests
         {
             Site.Controller<AccountController>().UserRequest(new UserRequestInfo { CompanyName = "市中心医院", LabName = "输血科", ManagerEmail = "m@lab.test", ProjectId = 1 });
             var backstage = Site.Controller<BackstageController>();
-            var list = (UserRequestViewModel1)((ViewResult)backstage.Index(null, "0", null, null)).Model;
+            var list = (UserRequestPageViewModel)((ViewResult)backstage.Index(null, "0", null, null)).Model;
             var application = list.UserRequestInfoList.Single(p => p.CompanyName == "市中心医院");
             Assert.Equal(0, application.State);
 
             var form = (LabViewModel)((ViewResult)backstage.AddLab(application.Id.ToString(), null)).Model;
-            var entity = UserRequestInfoModel.FromEntity(form.Labinfo);
+            var entity = UserRequestInfoModel.ToEntity(form.Labinfo);
             var approved = (UserRequestInfo)Site.Json(backstage.SubmitLab(entity));
 
             var stored = Site.Resolve<AccountService>().UserRequestInfo(application.Id);
@@ -110,7 +110,7 @@ namespace peltaRia.Tests
             Assert.Equal(12, mail.Type);
             Assert.Equal("m@lab.test", mail.EmileName);
             Assert.Contains(stored.LabPassword, mail.Boody);
-            Assert.Empty(((UserRequestViewModel1)((ViewResult)backstage.Index(null, "0", null, null)).Model).UserRequestInfoList);
+            Assert.Empty(((UserRequestPageViewModel)((ViewResult)backstage.Index(null, "0", null, null)).Model).UserRequestInfoList);
         }
 
         [Fact]
@@ -270,7 +270,7 @@ namespace peltaRia.Tests
         public void A_lab_password_is_reset_and_mailed()
         {
             var lab = Site.Lab("QC1");
-            Site.Controller<BackstageController>().UpdatePassword(UserRequestInfoModel.FromEntity(UserRequestInfoModel.FromEntity(lab)));
+            Site.Controller<BackstageController>().UpdatePassword(UserRequestInfoModel.ToEntity(UserRequestInfoModel.FromEntity(lab)));
             var password = Site.Resolve<AccountService>().UserRequestInfo(lab.Id).LabPassword;
             Assert.NotEqual("123456", password);
             var mail = Site.Queued().Single();

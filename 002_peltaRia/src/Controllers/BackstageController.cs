@@ -274,13 +274,13 @@ namespace peltaRia.Controllers
         }
 
         [AdminLogin]
-        public ActionResult ConfigrmFee(QCDistributionRegisterInfoViewModel regInfoivewModel)
+        public ActionResult ConfigrmFee(QCDistributionRegisterInfoViewModel regInfoViewModel)
         {
-            var info = regInfoivewModel.ToEntityByLabCode(regInfoivewModel);
-            if (info == null) return Json(regInfoivewModel);
+            var info = regInfoViewModel.ToEntityByLabCode(regInfoViewModel);
+            if (info == null) return Json(regInfoViewModel);
 
-            info.LetterNo = regInfoivewModel.LetterNo;
-            info.ChargeRemark = regInfoivewModel.ChargeRemark;
+            info.LetterNo = regInfoViewModel.LetterNo;
+            info.ChargeRemark = regInfoViewModel.ChargeRemark;
             info.IsCharged = true;
             info.ChargeTime = DateTime.Now;
 
@@ -288,41 +288,41 @@ namespace peltaRia.Controllers
 
             // 然后发邮件
             var labInfo = this.m_AccountService.GetUserRequestInfoQueryable()
-                .FirstOrDefault(p => p.LabCode == regInfoivewModel.LabCode);
+                .FirstOrDefault(p => p.LabCode == regInfoViewModel.LabCode);
             if (labInfo != null)
             {
                 this._qcService.SendMail(labInfo, info, 14);
 
             }
 
-            regInfoivewModel.IsCharged = true;
-            return Json(regInfoivewModel);
+            regInfoViewModel.IsCharged = true;
+            return Json(regInfoViewModel);
         }
 
         [AdminLogin]
-        public ActionResult ConfigrmEMS(QCDistributionRegisterInfoViewModel regInfoivewModel)
+        public ActionResult ConfigrmEMS(QCDistributionRegisterInfoViewModel regInfoViewModel)
         {
-            var info = regInfoivewModel.ToEntityByLabCode(regInfoivewModel);
-            if (info == null) return Json(regInfoivewModel);
+            var info = regInfoViewModel.ToEntityByLabCode(regInfoViewModel);
+            if (info == null) return Json(regInfoViewModel);
 
-            info.EMSNo = regInfoivewModel.EMSNo;
+            info.EMSNo = regInfoViewModel.EMSNo;
             info.IsSendEMS = true;
             info.SendEMSTime = DateTime.Now;
 
             this._qcService.SaveQcDistributionRegister(info);
 
             // 然后发邮件
-            if (regInfoivewModel.IsSendEmail)
+            if (regInfoViewModel.IsSendEmail)
             {
                 var labInfo = this.m_AccountService.GetUserRequestInfoQueryable()
-                    .FirstOrDefault(p => p.LabCode == regInfoivewModel.LabCode);
+                    .FirstOrDefault(p => p.LabCode == regInfoViewModel.LabCode);
                 if (labInfo != null)
                 {
                     this._qcService.SendMail(labInfo, info, 13);
                 }
             }
 
-            return Json(regInfoivewModel);
+            return Json(regInfoViewModel);
         }
 
         [HttpPost]
@@ -358,15 +358,15 @@ namespace peltaRia.Controllers
         /// <summary>
         /// 切换到下一个测评表
         /// </summary>
-        /// <param name="regInfoivewModel"></param>
+        /// <param name="regInfoViewModel"></param>
         /// <returns></returns>
         [AdminLogin]
-        public ActionResult switchNextOne(QCDistributionRegisterInfoViewModel regInfoivewModel)
+        public ActionResult switchNextOne(QCDistributionRegisterInfoViewModel regInfoViewModel)
         {
 
-            var info = regInfoivewModel.ToEntityByLabCode(regInfoivewModel);
+            var info = regInfoViewModel.ToEntityByLabCode(regInfoViewModel);
             if (info == null)
-                return Json(regInfoivewModel);
+                return Json(regInfoViewModel);
 
             var nextOne = this._qcService.GetNextOneQCDistRegInfo(info);
             var nextOneVm = QCDistributionRegisterInfoViewModel.FromEntity(nextOne);
@@ -468,7 +468,7 @@ namespace peltaRia.Controllers
         [AdminLogin]
         public ActionResult DoSubmitAll(int qcDistributionId)
         {
-            string Useerid = Cookie.GetValue("login_admin");
+            string userId = Cookie.GetValue("login_admin");
             var qcDistributionInfo = _qcService.GetQcDistributions().FirstOrDefault(p => p.Id == qcDistributionId);
             if (qcDistributionInfo == null)
             {
@@ -480,7 +480,7 @@ namespace peltaRia.Controllers
                 {
                     info.IsSubmit = true;
                     info.SubmitTime = DateTime.Now;
-                    info.SubmitUserNo = Useerid;
+                    info.SubmitUserNo = userId;
                     _qcService.SaveQcDistributionRegister(info);
                 });
 
@@ -653,7 +653,7 @@ namespace peltaRia.Controllers
             return Json("");
         }
 
-        #endregion================
+        #endregion
 
 
         [AdminLogin]
@@ -765,13 +765,13 @@ namespace peltaRia.Controllers
 
             if (date1 != null)
             {
-                UserRequestViewModel1 model1 = UserRequestViewModel1.GetUserRequestViewModel2(pageIndex, date1, date2);
+                UserRequestPageViewModel model1 = UserRequestPageViewModel.GetUserRequestViewModelByDate(pageIndex, date1, date2);
                 model1.CurrentPageIndex = pageIndex;
                 return View(model1);
             }
             else
             {
-                UserRequestViewModel1 model = UserRequestViewModel1.GetUserRequestViewModel(pageIndex, state);
+                UserRequestPageViewModel model = UserRequestPageViewModel.GetUserRequestViewModel(pageIndex, state);
                 model.CurrentPageIndex = pageIndex;
                 return View(model);
             }
@@ -800,13 +800,13 @@ namespace peltaRia.Controllers
 
             if (date1 != null)
             {
-                UserRequestViewModel1 model1 = UserRequestViewModel1.GetUserRequestViewModel2(pageIndex, date1, date2);
+                UserRequestPageViewModel model1 = UserRequestPageViewModel.GetUserRequestViewModelByDate(pageIndex, date1, date2);
                 model1.CurrentPageIndex = pageIndex;
                 return Json(model1);
             }
             else
             {
-                UserRequestViewModel1 model = UserRequestViewModel1.GetUserRequestViewModel(pageIndex, state);
+                UserRequestPageViewModel model = UserRequestPageViewModel.GetUserRequestViewModel(pageIndex, state);
                 model.CurrentPageIndex = pageIndex;
                 return Json(model);
             }
@@ -827,7 +827,7 @@ namespace peltaRia.Controllers
                 pageIndex = 1;
             }
 
-            UserRequestViewModel1 model = UserRequestViewModel1.GetUserRequestViewModel2(pageIndex, date1, date2);
+            UserRequestPageViewModel model = UserRequestPageViewModel.GetUserRequestViewModelByDate(pageIndex, date1, date2);
             model.CurrentPageIndex = pageIndex;
             return Json(model);
         }
@@ -849,10 +849,10 @@ namespace peltaRia.Controllers
             peltaRia.Data.Domain.Backstage.Menus info = new peltaRia.Data.Domain.Backstage.Menus();
             if (!string.IsNullOrEmpty(MenuId))
             {
-                var resuailt = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
-                if (resuailt != null)
+                var menu = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
+                if (menu != null)
                 {
-                    info = resuailt;
+                    info = menu;
                 }
             }
             return View(info);
@@ -907,10 +907,10 @@ namespace peltaRia.Controllers
             peltaRia.Data.Domain.Backstage.Menus info = new peltaRia.Data.Domain.Backstage.Menus();
             if (!string.IsNullOrEmpty(MenuId))
             {
-                var resuailt = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
-                if (resuailt != null)
+                var menu = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
+                if (menu != null)
                 {
-                    info = resuailt;
+                    info = menu;
                 }
             }
             return View(info);
@@ -924,10 +924,10 @@ namespace peltaRia.Controllers
             {
                 info.Url = "管理员";
                 info.Category = "4";
-                var resuailt = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
-                if (resuailt != null)
+                var menu = m_AccountService.GetMenu(Convert.ToInt32(MenuId));
+                if (menu != null)
                 {
-                    info = resuailt;
+                    info = menu;
                 }
             }
             return View(info);
@@ -1045,18 +1045,18 @@ namespace peltaRia.Controllers
             if (info.Id > 0)
             {
                 info.UpdateTime = DateTime.Now;
-                string Peraonnel = "";
+                string password = "";
 
 
                 int before;
                 if (string.IsNullOrEmpty(info.LabPassword))
                 {
-                    while (Peraonnel.Length < 6)
+                    while (password.Length < 6)
                     {
                         int t = NextPasswordDigit();
-                        Peraonnel += t.ToString();
+                        password += t.ToString();
                     }
-                    info.LabPassword = Peraonnel;
+                    info.LabPassword = password;
                 }
                 before = info.State;
                 info.State = 1;
@@ -1129,7 +1129,7 @@ namespace peltaRia.Controllers
             {
                 pageIndex = 1;
             }
-            UserRequestViewModel1 model = UserRequestViewModel1.GetUserRequestViewModel(pageIndex, state, where, name, "admin");
+            UserRequestPageViewModel model = UserRequestPageViewModel.GetUserRequestViewModel(pageIndex, state, where, name, "admin");
             model.CurrentPageIndex = pageIndex;
             model.UserRequestInfoList = model.UserRequestInfoList.OrderBy(p => p.LabCode).ToList();
             model.where = where;
@@ -1355,48 +1355,48 @@ namespace peltaRia.Controllers
 
 
                 // 古典血型系统
-                int dyIndex;
+                int count;
 
-                statResultInfo.TryGetValue("CB3_11ok", out dyIndex);
-                dataSource[0].blood_p1 = dyIndex;
-                statResultInfo.TryGetValue("CB3_11no", out dyIndex);
-                dataSource[1].blood_p1 = dyIndex;
-                statResultInfo.TryGetValue("CB3_12ok", out dyIndex);
-                dataSource[0].blood_p2 = dyIndex;
-                statResultInfo.TryGetValue("CB3_12no", out dyIndex);
-                dataSource[1].blood_p2 = dyIndex;
-                statResultInfo.TryGetValue("CB3_13ok", out dyIndex);
-                dataSource[0].blood_p3 = dyIndex;
-                statResultInfo.TryGetValue("CB3_13no", out dyIndex);
-                dataSource[1].blood_p3 = dyIndex;
+                statResultInfo.TryGetValue("CB3_11ok", out count);
+                dataSource[0].blood_p1 = count;
+                statResultInfo.TryGetValue("CB3_11no", out count);
+                dataSource[1].blood_p1 = count;
+                statResultInfo.TryGetValue("CB3_12ok", out count);
+                dataSource[0].blood_p2 = count;
+                statResultInfo.TryGetValue("CB3_12no", out count);
+                dataSource[1].blood_p2 = count;
+                statResultInfo.TryGetValue("CB3_13ok", out count);
+                dataSource[0].blood_p3 = count;
+                statResultInfo.TryGetValue("CB3_13no", out count);
+                dataSource[1].blood_p3 = count;
 
 
                 // 血液细胞及其他
-                statResultInfo.TryGetValue("CB3_14ok", out dyIndex);
-                dataSource[0].cell_p1 = dyIndex;
-                statResultInfo.TryGetValue("CB3_14no", out dyIndex);
-                dataSource[1].cell_p1 = dyIndex;
-                statResultInfo.TryGetValue("CB3_15ok", out dyIndex);
-                dataSource[0].cell_p2 = dyIndex;
-                statResultInfo.TryGetValue("CB3_15no", out dyIndex);
-                dataSource[1].cell_p2 = dyIndex;
-                statResultInfo.TryGetValue("CB3_16ok", out dyIndex);
-                dataSource[0].cell_p3 = dyIndex;
-                statResultInfo.TryGetValue("CB3_16no", out dyIndex);
-                dataSource[1].cell_p3 = dyIndex;
+                statResultInfo.TryGetValue("CB3_14ok", out count);
+                dataSource[0].cell_p1 = count;
+                statResultInfo.TryGetValue("CB3_14no", out count);
+                dataSource[1].cell_p1 = count;
+                statResultInfo.TryGetValue("CB3_15ok", out count);
+                dataSource[0].cell_p2 = count;
+                statResultInfo.TryGetValue("CB3_15no", out count);
+                dataSource[1].cell_p2 = count;
+                statResultInfo.TryGetValue("CB3_16ok", out count);
+                dataSource[0].cell_p3 = count;
+                statResultInfo.TryGetValue("CB3_16no", out count);
+                dataSource[1].cell_p3 = count;
 
-                statResultInfo.TryGetValue("CB3_17ok", out dyIndex);
-                dataSource[0].cell2_p1 = dyIndex;
-                statResultInfo.TryGetValue("CB3_17no", out dyIndex);
-                dataSource[1].cell2_p1 = dyIndex;
-                statResultInfo.TryGetValue("CB3_18ok", out dyIndex);
-                dataSource[0].cell2_p2 = dyIndex;
-                statResultInfo.TryGetValue("CB3_18no", out dyIndex);
-                dataSource[1].cell2_p2 = dyIndex;
-                statResultInfo.TryGetValue("CB3_19ok", out dyIndex);
-                dataSource[0].cell2_p3 = dyIndex;
-                statResultInfo.TryGetValue("CB3_19no", out dyIndex);
-                dataSource[1].cell2_p3 = dyIndex;
+                statResultInfo.TryGetValue("CB3_17ok", out count);
+                dataSource[0].cell2_p1 = count;
+                statResultInfo.TryGetValue("CB3_17no", out count);
+                dataSource[1].cell2_p1 = count;
+                statResultInfo.TryGetValue("CB3_18ok", out count);
+                dataSource[0].cell2_p2 = count;
+                statResultInfo.TryGetValue("CB3_18no", out count);
+                dataSource[1].cell2_p2 = count;
+                statResultInfo.TryGetValue("CB3_19ok", out count);
+                dataSource[0].cell2_p3 = count;
+                statResultInfo.TryGetValue("CB3_19no", out count);
+                dataSource[1].cell2_p3 = count;
 
                 // 查血表
                 List<String> methodTypes = new List<string> { "盐水试管", "抗人球试管", "聚凝胺", "柱凝集", "酶法", "微量板法", "其他" };
@@ -1568,13 +1568,13 @@ namespace peltaRia.Controllers
         [AdminLogin]
         public ActionResult UpdatePassword(UserRequestInfo info)
         {
-            string Peraonnel = "";
-            while (Peraonnel.Length < 6)
+            string password = "";
+            while (password.Length < 6)
             {
                 int t = NextPasswordDigit();
-                Peraonnel += t.ToString();
+                password += t.ToString();
             }
-            info.LabPassword = Peraonnel;
+            info.LabPassword = password;
             info.UpdateTime = DateTime.Now;
             m_AccountService.UpdateUserRequestInfo(info);
             //发送邮件通知
@@ -1590,14 +1590,13 @@ namespace peltaRia.Controllers
         {
             if (info != null)
             {
-                peltaRia.Data.Domain.Backstage.EmileInfo infos = new EmileInfo();
                 peltaRia.Data.Domain.Backstage.Menus menus = m_AccountService.GetMenu(12);
                 StringOperation stringOperation = new StringOperation();
-                string Bdoy = stringOperation.StringContents(info, null, menus.Contents);
+                string body = stringOperation.StringContents(info, null, menus.Contents);
                 if (stringOperation.Contains(menus.Url, "管理员"))
                 {
                     peltaRia.Data.Domain.Backstage.EmileInfo infos1 = new peltaRia.Data.Domain.Backstage.EmileInfo();
-                    infos1.Boody = Bdoy;
+                    infos1.Boody = body;
                     infos1.EmileName = "";
                     infos1.Title = menus.Name;
                     infos1.Type = menus.Id;
@@ -1608,7 +1607,7 @@ namespace peltaRia.Controllers
                 if (stringOperation.Contains(menus.Url, "操作人"))
                 {
                     peltaRia.Data.Domain.Backstage.EmileInfo infos1 = new peltaRia.Data.Domain.Backstage.EmileInfo();
-                    infos1.Boody = Bdoy;
+                    infos1.Boody = body;
                     infos1.EmileName = info.OperatorEmail;
                     infos1.Title = menus.Name;
                     infos1.Type = menus.Id;
@@ -1619,7 +1618,7 @@ namespace peltaRia.Controllers
                 if (stringOperation.Contains(menus.Url, "负责人"))
                 {
                     peltaRia.Data.Domain.Backstage.EmileInfo infos1 = new peltaRia.Data.Domain.Backstage.EmileInfo();
-                    infos1.Boody = Bdoy;
+                    infos1.Boody = body;
                     infos1.EmileName = info.ManagerEmail;
                     infos1.Title = menus.Name;
                     infos1.Type = menus.Id;
@@ -1740,14 +1739,14 @@ namespace peltaRia.Controllers
             {
                 model.UserRequestInfoList.ForEach(ent =>
                 {
-                    UserRequestInfo infoas = UserRequestInfoModel.FromEntity(ent);
+                    UserRequestInfo labInfo = UserRequestInfoModel.ToEntity(ent);
 
                     StringOperation stringOperation = new StringOperation();
-                    string Bdoy = stringOperation.StringContents(infoas, null, info.Menus.Contents);
+                    string body = stringOperation.StringContents(labInfo, null, info.Menus.Contents);
                     if (stringOperation.Contains(info.Menus.Url, "管理员"))
                     {
                         EmileInfo infos1 = new EmileInfo();
-                        infos1.Boody = Bdoy;
+                        infos1.Boody = body;
                         infos1.EmileName = "";
                         infos1.Title = info.Menus.Name;
                         infos1.Type = info.Menus.Id;
@@ -1758,7 +1757,7 @@ namespace peltaRia.Controllers
                     if (stringOperation.Contains(info.Menus.Url, "操作人"))
                     {
                         EmileInfo infos1 = new EmileInfo();
-                        infos1.Boody = Bdoy;
+                        infos1.Boody = body;
                         infos1.EmileName = ent.OperatorEmail;
                         infos1.Title = info.Menus.Name;
                         infos1.Type = info.Menus.Id;
@@ -1769,7 +1768,7 @@ namespace peltaRia.Controllers
                     if (stringOperation.Contains(info.Menus.Url, "负责人"))
                     {
                         EmileInfo infos1 = new EmileInfo();
-                        infos1.Boody = Bdoy;
+                        infos1.Boody = body;
                         infos1.EmileName = ent.ManagerEmail;
                         infos1.Title = info.Menus.Name;
                         infos1.Type = info.Menus.Id;

@@ -67,7 +67,7 @@ namespace peltaRia.Controllers
         [HttpPost]
         public ActionResult ContactUs(EmeilInfoModel info)
         {
-            var entity = EmeilInfoModel.FormEntity(info);
+            var entity = EmeilInfoModel.ToEntity(info);
             entity.SendOutDatetime = DateTime.Now;
             m_AccountService.InsertEmileInfo(entity);
             return Json("ok");

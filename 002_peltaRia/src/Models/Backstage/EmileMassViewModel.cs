@@ -66,15 +66,15 @@ namespace peltaRia.Models.Backstage
                 if (int.Parse(QCId) > 0)
                 {
                     emileMassViewModel.QCId = int.Parse(QCId);
-                    var Userliet = new List<UserRequestInfoModel>();
+                    var userList = new List<UserRequestInfoModel>();
                     // Each register row of the round becomes one entry, so a lab registered twice
                     // in the round appears twice.
-                    var QCDistributionRegisterInfo = PalGainEngine.Instance.Resolve<QCService>().GetQcDistribution(int.Parse(QCId)).QCDistributionRegisters;
-                    QCDistributionRegisterInfo.ForEach(info =>
+                    var registers = PalGainEngine.Instance.Resolve<QCService>().GetQcDistribution(int.Parse(QCId)).QCDistributionRegisters;
+                    registers.ForEach(info =>
                     {
-                        Userliet.Add(UserRequestInfoModel.FromEntity(info.LabInfo));
+                        userList.Add(UserRequestInfoModel.FromEntity(info.LabInfo));
                     });
-                    UserRequestInfoList = Userliet;
+                    UserRequestInfoList = userList;
 
 
                 }
@@ -84,16 +84,16 @@ namespace peltaRia.Models.Backstage
                 if (int.Parse(ProjectId) > 0)
                 {
                     emileMassViewModel.ProjectId = int.Parse(ProjectId);
-                    var Userliet = new List<UserRequestInfoModel>();
+                    var userList = new List<UserRequestInfoModel>();
                     UserRequestInfoList.ForEach(info =>
                     {
                        
                         if (info.ProjectId == int.Parse(ProjectId))
                         {
-                            Userliet.Add(info);
+                            userList.Add(info);
                         }
                     });
-                    UserRequestInfoList = Userliet;
+                    UserRequestInfoList = userList;
                 }
             }
 
@@ -101,36 +101,36 @@ namespace peltaRia.Models.Backstage
             if (!string.IsNullOrEmpty(LabNames) && LabNames != "null")
             {
                 emileMassViewModel.LabName = LabNames;
-                var Userliet = new List<UserRequestInfoModel>();
+                var userList = new List<UserRequestInfoModel>();
                 UserRequestInfoList.ForEach(info =>
                 {
                     if (!string.IsNullOrEmpty(info.LabName))
                     {
                         if (info.LabName.Contains(LabNames))
                         {
-                            Userliet.Add(info);
+                            userList.Add(info);
                         }
                     }
 
                 });
-                UserRequestInfoList = Userliet;
+                UserRequestInfoList = userList;
             }
             // This is a substring match, so part of a province name is enough.
             if (!string.IsNullOrEmpty(Provinces) && Provinces != "null")
             {
                 emileMassViewModel.Province1 = Provinces;
-                var Userliet = new List<UserRequestInfoModel>();
+                var userList = new List<UserRequestInfoModel>();
                 UserRequestInfoList.ForEach(info =>
                 {
                     if (!string.IsNullOrEmpty(info.Province))
                     {
                         if (info.Province.Contains(Provinces))
                         {
-                            Userliet.Add(info);
+                            userList.Add(info);
                         }
                     }
                 });
-                UserRequestInfoList = Userliet;
+                UserRequestInfoList = userList;
             }
             // The count is taken after every filter, so PageCount reflects only the matching labs.
             count = UserRequestInfoList.Count;
@@ -177,13 +177,13 @@ namespace peltaRia.Models.Backstage
                 if (int.Parse(QCId) > 0)
                 {
                     emileMassViewModel.QCId = int.Parse(QCId);
-                    var Userliet = new List<UserRequestInfoModel>();
-                    var QCDistributionRegisterInfo = PalGainEngine.Instance.Resolve<QCService>().GetQcDistribution(int.Parse(QCId)).QCDistributionRegisters;
-                    QCDistributionRegisterInfo.ForEach(info =>
+                    var userList = new List<UserRequestInfoModel>();
+                    var registers = PalGainEngine.Instance.Resolve<QCService>().GetQcDistribution(int.Parse(QCId)).QCDistributionRegisters;
+                    registers.ForEach(info =>
                     {
-                        Userliet.Add(UserRequestInfoModel.FromEntity(info.LabInfo));
+                        userList.Add(UserRequestInfoModel.FromEntity(info.LabInfo));
                     });
-                    UserRequestInfoList = Userliet;
+                    UserRequestInfoList = userList;
 
 
                 }
@@ -193,51 +193,51 @@ namespace peltaRia.Models.Backstage
                 if (int.Parse(ProjectId) > 0)
                 {
                     emileMassViewModel.ProjectId = int.Parse(ProjectId);
-                    var Userliet = new List<UserRequestInfoModel>();
+                    var userList = new List<UserRequestInfoModel>();
                     UserRequestInfoList.ForEach(info =>
                     {
 
                         if (info.ProjectId == int.Parse(ProjectId))
                         {
-                            Userliet.Add(info);
+                            userList.Add(info);
                         }
                     });
-                    UserRequestInfoList = Userliet;
+                    UserRequestInfoList = userList;
                 }
             }
 
             if (!string.IsNullOrEmpty(LabNames) && LabNames != "null")
             {
                 emileMassViewModel.LabName = LabNames;
-                var Userliet = new List<UserRequestInfoModel>();
+                var userList = new List<UserRequestInfoModel>();
                 UserRequestInfoList.ForEach(info =>
                 {
                     if (!string.IsNullOrEmpty(info.LabName))
                     {
                         if (info.LabName.Contains(LabNames))
                         {
-                            Userliet.Add(info);
+                            userList.Add(info);
                         }
                     }
 
                 });
-                UserRequestInfoList = Userliet;
+                UserRequestInfoList = userList;
             }
             if (!string.IsNullOrEmpty(Provinces) && Provinces != "null")
             {
                 emileMassViewModel.Province1 = Provinces;
-                var Userliet = new List<UserRequestInfoModel>();
+                var userList = new List<UserRequestInfoModel>();
                 UserRequestInfoList.ForEach(info =>
                 {
                     if (!string.IsNullOrEmpty(info.Province))
                     {
                         if (info.Province.Contains(Provinces))
                         {
-                            Userliet.Add(info);
+                            userList.Add(info);
                         }
                     }
                 });
-                UserRequestInfoList = Userliet;
+                UserRequestInfoList = userList;
             }
             emileMassViewModel.UserRequestInfoList = UserRequestInfoList;
 

@@ -153,10 +153,10 @@ namespace peltaRia.Models.Backstage
                     }
                     else
                     {
-                        QCDistributionRegisterInfo cin = PalGainEngine.Instance.Resolve<QCService>().GetQcDistributionRegisters().FirstOrDefault(p => p.Id == x.Id);
-                        if (cin != null)
+                        QCDistributionRegisterInfo stored = PalGainEngine.Instance.Resolve<QCService>().GetQcDistributionRegisters().FirstOrDefault(p => p.Id == x.Id);
+                        if (stored != null)
                         {
-                            PalGainEngine.Instance.Resolve<QCService>().DeleteQcDistributionRegister(cin);
+                            PalGainEngine.Instance.Resolve<QCService>().DeleteQcDistributionRegister(stored);
                         }
                     }
                 });

@@ -117,12 +117,12 @@ namespace peltaRia.Models.Backstage
         /// without regard to case. Returns null when either the lab or the registration is missing.
         /// The stored record is returned as loaded, without the view's edits.
         /// </summary>
-        public QCDistributionRegisterInfo ToEntityByLabCode(QCDistributionRegisterInfoViewModel regInfoivewModel)
+        public QCDistributionRegisterInfo ToEntityByLabCode(QCDistributionRegisterInfoViewModel regInfoViewModel)
         {
             var labId = 0;
             AccountService accountService = PalGainEngine.Instance.Resolve<AccountService>();
             // Both sides are lowered so that lab codes differing only in case still match.
-            UserRequestInfo labInfo = accountService.GetUserRequestInfoQueryable().FirstOrDefault(p => p.LabCode.ToLower() == regInfoivewModel.LabCode.ToLower());
+            UserRequestInfo labInfo = accountService.GetUserRequestInfoQueryable().FirstOrDefault(p => p.LabCode.ToLower() == regInfoViewModel.LabCode.ToLower());
             if (labInfo != null)
             {
                 labId = labInfo.Id;
@@ -132,7 +132,7 @@ namespace peltaRia.Models.Backstage
                 return null;
             }
             QCService qCService = PalGainEngine.Instance.Resolve<QCService>();
-            var modifyInfoModel = qCService.GetQcDistributionRegisters().FirstOrDefault(p => p.QCDistributionId == regInfoivewModel.QCDistributionId && p.LabId == labId);
+            var modifyInfoModel = qCService.GetQcDistributionRegisters().FirstOrDefault(p => p.QCDistributionId == regInfoViewModel.QCDistributionId && p.LabId == labId);
             if (modifyInfoModel != null)
             {
                 return modifyInfoModel;
@@ -147,11 +147,11 @@ namespace peltaRia.Models.Backstage
         /// </summary>
         public QCDistributionRegisterInfoViewModel CopyFromLabInfo(UserRequestInfo labInfo)
         {
-            QCDistributionRegisterInfoViewModel labSchlThyroidInfoViewModel = ClassValueCopier.Mapper<QCDistributionRegisterInfoViewModel, UserRequestInfo>(labInfo);
-            labSchlThyroidInfoViewModel.Id = 0;
-            labSchlThyroidInfoViewModel.LabId = labInfo.Id;
+            QCDistributionRegisterInfoViewModel viewModel = ClassValueCopier.Mapper<QCDistributionRegisterInfoViewModel, UserRequestInfo>(labInfo);
+            viewModel.Id = 0;
+            viewModel.LabId = labInfo.Id;
 
-            return labSchlThyroidInfoViewModel;
+            return viewModel;
         }
 
 

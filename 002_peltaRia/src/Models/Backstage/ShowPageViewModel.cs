@@ -34,10 +34,8 @@ namespace peltaRia.Models.Backstage
         public static List<QCDistributionRegisterInfo> GetQCdistrLabs(int qcDistributionId)
         {
             var regQuery = PalGainEngine.Instance.Resolve<QCService>().GetQcDistributionRegisters().Where(p => p.QCDistributionId == qcDistributionId&&p.ProjectId<=4);
-            var result2 = regQuery
+            return regQuery
                         .OrderBy(p => p.LabInfo.LabCode).ToList();
-                        
-            return result2;
         }
         public ShowPageViewModel(int qcDistributionId, int pageIndex, int pageItemCount)
         {

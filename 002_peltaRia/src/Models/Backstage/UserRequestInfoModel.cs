@@ -82,11 +82,10 @@ namespace peltaRia.Models.Backstage
             return model;
         }
         /// <summary>
-        /// This overload, chosen by parameter type, converts the model back into an entity. Unlike
-        /// the other direction it does not check for null, so a null model throws
-        /// NullReferenceException.
+        /// Converts the model back into an entity. Unlike FromEntity it does not check for null, so a
+        /// null model throws NullReferenceException.
         /// </summary>
-        public static UserRequestInfo FromEntity(UserRequestInfoModel entity)
+        public static UserRequestInfo ToEntity(UserRequestInfoModel entity)
         {
             UserRequestInfo info = new UserRequestInfo
             {

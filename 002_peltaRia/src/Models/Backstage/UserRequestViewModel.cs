@@ -50,10 +50,10 @@ namespace peltaRia.Models.Backstage
             if (viewModel.Id > 0)
             {
                 AccountService accountService = PalGainEngine.Instance.Resolve<AccountService>();
-                UserRequestInfo aa = accountService.GetUserRequestInfo().Where(p => p.Id == viewModel.Id).FirstOrDefault();
-                if (aa != null)
+                UserRequestInfo stored = accountService.GetUserRequestInfo().Where(p => p.Id == viewModel.Id).FirstOrDefault();
+                if (stored != null)
                 {
-                    userRequestInfo = aa;
+                    userRequestInfo = stored;
                     userRequestInfo.ProjectId = viewModel.ProjectId;
                 }
             }
@@ -71,36 +71,36 @@ namespace peltaRia.Models.Backstage
         {
             UserRequestViewModel viewModel = new UserRequestViewModel();
             AccountService accountService = PalGainEngine.Instance.Resolve<AccountService>();
-            var NumList = accountService.GetUserRequestInfo().Where(p => p.State == SId).Count();
+            var totalCount = accountService.GetUserRequestInfo().Where(p => p.State == SId).Count();
             if (!string.IsNullOrEmpty(where) && !string.IsNullOrEmpty(name))
             {
                 viewModel.name = name;
                 if (name == "LabCode")
                 {
-                    NumList = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabCode.Contains(where)).Count();
+                    totalCount = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabCode.Contains(where)).Count();
                 }
                 if (name == "LabLoginName")
                 {
-                    NumList = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabLoginName.Contains(where)).Count();
+                    totalCount = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabLoginName.Contains(where)).Count();
                 }
                 if (name == "CompanyName")
                 {
-                    NumList = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.CompanyName.Contains(where)).Count();
+                    totalCount = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.CompanyName.Contains(where)).Count();
                 }
                 if (name == "LabName")
                 {
-                    NumList = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabName.Contains(where)).Count();
+                    totalCount = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabName.Contains(where)).Count();
                 }
                 if (name == "Address")
                 {
-                    NumList = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.Address.Contains(where)).Count();
+                    totalCount = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.Address.Contains(where)).Count();
                 }
             }
             int OffsetIndex = PageIndex - 1;
             int count = 10;
             // Rounds up, so 23 matching requests give 2 + 1 = 3 pages, and none give 0.
-            viewModel.PageCount = NumList / count;
-            if (NumList % count > 0)
+            viewModel.PageCount = totalCount / count;
+            if (totalCount % count > 0)
             {
                 viewModel.PageCount++;
             }
@@ -134,35 +134,35 @@ namespace peltaRia.Models.Backstage
         public List<int> Pages = new List<int>();
         public static List<UserRequestInfo> Tolist(int offset, int capacity, int SId, string where, string name)
         {
-            List<UserRequestInfo> aa = new List<UserRequestInfo>();
+            List<UserRequestInfo> list = new List<UserRequestInfo>();
             AccountService accountService = PalGainEngine.Instance.Resolve<AccountService>();
             // Offset counts whole pages, so offset 2 with capacity 10 skips 20 rows. This
             // state-only page is the result unless name matches one of the five fields.
-            aa = accountService.GetUserRequestInfo().Where(p => p.State == SId).Skip(offset * capacity).Take(capacity).ToList();
+            list = accountService.GetUserRequestInfo().Where(p => p.State == SId).Skip(offset * capacity).Take(capacity).ToList();
             if (!string.IsNullOrEmpty(where) && !string.IsNullOrEmpty(name))
             {
                 if (name == "LabCode")
                 {
-                    aa = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabCode.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
+                    list = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabCode.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
                 }
                 if (name == "LabLoginName")
                 {
-                    aa = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabLoginName.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
+                    list = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabLoginName.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
                 }
                 if (name == "CompanyName")
                 {
-                    aa = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.CompanyName.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
+                    list = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.CompanyName.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
                 }
                 if (name == "LabName")
                 {
-                    aa = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabName.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
+                    list = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.LabName.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
                 }
                 if (name == "Address")
                 {
-                    aa = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.Address.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
+                    list = accountService.GetUserRequestInfo().Where(p => p.State == SId && p.Address.Contains(where)).Skip(offset * capacity).Take(capacity).ToList();
                 }
             }
-            return aa.ToList();
+            return list.ToList();
         }
 
     }

@@ -34,7 +34,7 @@ namespace peltaRia.Models.Home
         /// Maps a stored record to the view model. Never returns null: a null record gives an empty
         /// model with null strings, zero Type and EmileState, and DateTime.MinValue.
         /// </summary>
-        public static EmeilInfoModel FormEntity(EmileInfo info)
+        public static EmeilInfoModel FromEntity(EmileInfo info)
         {
             var emeilInfoModel = new EmeilInfoModel();
 
@@ -61,7 +61,7 @@ namespace peltaRia.Models.Home
         /// Reverse mapping. It must copy the same eleven fields as the overload above, or a round
         /// trip loses a value. A null model still yields a new, empty record.
         /// </summary>
-        public static EmileInfo FormEntity(EmeilInfoModel info)
+        public static EmileInfo ToEntity(EmeilInfoModel info)
         {
             var emeilInfo = new EmileInfo();
 

@@ -12,7 +12,7 @@ namespace peltaRia.Models.Backstage
     /// Page of lab applications for the back office, plus the page numbers the view turns into
     /// links.
     /// </summary>
-    public class UserRequestViewModel1
+    public class UserRequestPageViewModel
     {
         /// <summary>
         /// 搜索条件
@@ -53,9 +53,9 @@ namespace peltaRia.Models.Backstage
         /// name are non-empty and name is one of the six fields below. Otherwise every application
         /// in state SId is counted.
         /// </summary>
-        public static UserRequestViewModel1 GetUserRequestViewModel(int PageIndex, int SId,string where = null,string name = null,string admin = null)
+        public static UserRequestPageViewModel GetUserRequestViewModel(int PageIndex, int SId,string where = null,string name = null,string admin = null)
         {          
-            var model = new UserRequestViewModel1();
+            var model = new UserRequestPageViewModel();
             //先得到所有数
             int totalRecordCount = PalGainEngine.Instance.Resolve<AccountService>().GetUserRequestInfo().Where(p => p.State == SId).Count();
             //判断搜索条件是否为空，不为空就做搜索处理
@@ -139,9 +139,9 @@ namespace peltaRia.Models.Backstage
         /// If either date is null, the lifted comparison is false, so nothing matches and PageCount
         /// is 0.
         /// </summary>
-        public static UserRequestViewModel1 GetUserRequestViewModel2(int PageIndex, DateTime? date1, DateTime? date2)
+        public static UserRequestPageViewModel GetUserRequestViewModelByDate(int PageIndex, DateTime? date1, DateTime? date2)
         {
-            var model = new UserRequestViewModel1();
+            var model = new UserRequestPageViewModel();
 
             int totalRecordCount = PalGainEngine.Instance.Resolve<AccountService>().GetUserRequestInfo().Where(p => p.State == 1 && p.UpdateTime > date1 && p.UpdateTime < date2).Count();
 
