@@ -4,7 +4,7 @@
 set -eu
 cd "$(dirname "$0")"
 ROOT=$(pwd)
-SITE="$ROOT/002_peltaRia/src"
+SITE="$ROOT/peltaRia"
 RUN="$ROOT/run"
 dotnet build peltaRia.sln -nologo -v q
 mkdir -p "$RUN/tmp" "$SITE/files" "$SITE/Reports/temp"
