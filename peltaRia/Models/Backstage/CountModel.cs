@@ -103,25 +103,25 @@ namespace peltaRia.Models.Backstage
                         // These hold the screening deduction per patient. They stay 0 when the
                         // screen matches, and the identification blocks below read them to decide
                         // whether to score.
-                        double intentify_1_FilterScore = 0;//鉴定建议：1
-                        double intentify_2_FilterScore = 0;//鉴定建议：2
-                        double intentify_3_FilterScore = 0;//鉴定建议：3
+                        double identify_1_FilterScore = 0;//鉴定建议：1
+                        double identify_2_FilterScore = 0;//鉴定建议：2
+                        double identify_3_FilterScore = 0;//鉴定建议：3
 
                         //filter
                         if (result.KangTiFilter1 != standresult.KangTiFilter1)
                         {
-                            intentify_1_FilterScore = approvals.FirstOrDefault(p => p.FieldName == "21" && p.FieldPatient == "1").Score;
-                           result.KangtiFilter_Score += intentify_1_FilterScore;
+                            identify_1_FilterScore = approvals.FirstOrDefault(p => p.FieldName == "21" && p.FieldPatient == "1").Score;
+                           result.KangtiFilter_Score += identify_1_FilterScore;
                         }
                         if (result.KangTiFilter2 != standresult.KangTiFilter2)
                         {
-                            intentify_2_FilterScore = approvals.FirstOrDefault(p => p.FieldName == "21" && p.FieldPatient == "2").Score;
-                            result.KangtiFilter_Score += intentify_2_FilterScore;
+                            identify_2_FilterScore = approvals.FirstOrDefault(p => p.FieldName == "21" && p.FieldPatient == "2").Score;
+                            result.KangtiFilter_Score += identify_2_FilterScore;
                         }
                         if (result.KangTiFilter3 != standresult.KangTiFilter3)
                         {
-                            intentify_3_FilterScore = approvals.FirstOrDefault(p => p.FieldName == "21" && p.FieldPatient == "3").Score;
-                           result.KangtiFilter_Score += intentify_3_FilterScore;
+                            identify_3_FilterScore = approvals.FirstOrDefault(p => p.FieldName == "21" && p.FieldPatient == "3").Score;
+                           result.KangtiFilter_Score += identify_3_FilterScore;
                         }
 
                         //identity
@@ -133,7 +133,7 @@ namespace peltaRia.Models.Backstage
                         // for the same patient, so one wrong patient is not charged twice. The
                         // gate tests the deducted amount, not the mismatch itself. A wrong screen
                         // whose approval score is 0 still lets identification be marked down.
-                        if (intentify_1_FilterScore == 0)
+                        if (identify_1_FilterScore == 0)
                         {
                             if (result.KangTiIdentity1 != standresult.KangTiIdentity1)
                             {
@@ -154,7 +154,7 @@ namespace peltaRia.Models.Backstage
                         }
                         score = 0;
                         double identityScore2 = approvals.FirstOrDefault(p => p.FieldName == "22" && p.FieldPatient == "2").Score;
-                        if (intentify_2_FilterScore == 0)
+                        if (identify_2_FilterScore == 0)
                         {
                             if (result.KangTiIdentity2 != standresult.KangTiIdentity2)
                             {
@@ -172,7 +172,7 @@ namespace peltaRia.Models.Backstage
                         }
                         score = 0;
                         double identityScore3 = approvals.FirstOrDefault(p => p.FieldName == "22" && p.FieldPatient == "3").Score;
-                        if (intentify_3_FilterScore == 0)
+                        if (identify_3_FilterScore == 0)
                         {
                             if (result.KangTiIdentity3 != standresult.KangTiIdentity3)
                             {
