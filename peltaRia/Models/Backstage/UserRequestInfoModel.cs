@@ -85,37 +85,37 @@ namespace peltaRia.Models.Backstage
         /// Converts the model back into an entity. Unlike FromEntity it does not check for null, so a
         /// null model throws NullReferenceException.
         /// </summary>
-        public static UserRequestInfo ToEntity(UserRequestInfoModel entity)
+        public static UserRequestInfo ToEntity(UserRequestInfoModel model)
         {
             UserRequestInfo info = new UserRequestInfo
             {
-                Id = entity.Id,
-                CompanyName = entity.CompanyName,
-                LabName = entity.LabName,
-                Address = entity.Address,
-                Province = entity.Province,
-                City = entity.City,
-                District = entity.District,
-                PostCode = entity.PostCode,
-                ManagerName = entity.ManagerName,
-                ManagerPhone = entity.ManagerPhone,
-                ManagerFax = entity.ManagerFax,
-                ManagerMobile = entity.ManagerMobile,
-                ManagerEmail = entity.ManagerEmail,
-                OperatorName = entity.OperatorName,
-                OperatorPhone = entity.OperatorPhone,
-                OperatorFax = entity.OperatorFax,
-                OperatorMobile = entity.OperatorMobile,
-                OperatorEmail = entity.OperatorEmail,
-                ProjectId = entity.ProjectId,
-                RequestTime = entity.RequestTime,
-                UpdateTime = entity.UpdateTime,
-                State = entity.State,
-                LabCode = entity.LabCode,
-                LabLoginName = entity.LabLoginName,
-                LabPassword = entity.LabPassword,
-                Remarks = entity.Remarks,
-                taxNo = entity.taxNo
+                Id = model.Id,
+                CompanyName = model.CompanyName,
+                LabName = model.LabName,
+                Address = model.Address,
+                Province = model.Province,
+                City = model.City,
+                District = model.District,
+                PostCode = model.PostCode,
+                ManagerName = model.ManagerName,
+                ManagerPhone = model.ManagerPhone,
+                ManagerFax = model.ManagerFax,
+                ManagerMobile = model.ManagerMobile,
+                ManagerEmail = model.ManagerEmail,
+                OperatorName = model.OperatorName,
+                OperatorPhone = model.OperatorPhone,
+                OperatorFax = model.OperatorFax,
+                OperatorMobile = model.OperatorMobile,
+                OperatorEmail = model.OperatorEmail,
+                ProjectId = model.ProjectId,
+                RequestTime = model.RequestTime,
+                UpdateTime = model.UpdateTime,
+                State = model.State,
+                LabCode = model.LabCode,
+                LabLoginName = model.LabLoginName,
+                LabPassword = model.LabPassword,
+                Remarks = model.Remarks,
+                taxNo = model.taxNo
             };
             return info;
         }

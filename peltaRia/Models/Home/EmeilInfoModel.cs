@@ -58,7 +58,7 @@ namespace peltaRia.Models.Home
 
 
         /// <summary>
-        /// Reverse mapping. It must copy the same eleven fields as the overload above, or a round
+        /// Reverse mapping. It must copy the same eleven fields as FromEntity above, or a round
         /// trip loses a value. A null model still yields a new, empty record.
         /// </summary>
         public static EmileInfo ToEntity(EmeilInfoModel info)
