@@ -48,13 +48,13 @@ namespace peltaRia.Tests
             {
                 foreach (var action in new[] { "UpdatePwd", "FileUpload", "PrintLabInfo", "ImportLabs", "SetpLab" })
                 {
-                    Assert.Contains("/backstage/Login", Invoke<BackstageController>(action, adminId: admin));
+                    Assert.Contains("/Backstage/Login", Invoke<BackstageController>(action, adminId: admin));
                 }
             }
             Assert.Null(Invoke<BackstageController>("SetpLab", adminId: "1"));
-            Assert.Contains("/backstage/Login", Invoke<BackstageController>("SetpLab", selfSet: new HttpCookie("login_admin", "1")));
-            Assert.Equal("/home/Login", Invoke<UserUIController>("PdfPrint"));
-            Assert.Equal("/home/Login", Invoke<UserUIController>("PdfPrint", selfSet: new HttpCookie("login_user", Site.Lab("QC1").Id.ToString())));
+            Assert.Contains("/Backstage/Login", Invoke<BackstageController>("SetpLab", selfSet: new HttpCookie("login_admin", "1")));
+            Assert.Equal("/Home/Login", Invoke<UserUIController>("PdfPrint"));
+            Assert.Equal("/Home/Login", Invoke<UserUIController>("PdfPrint", selfSet: new HttpCookie("login_user", Site.Lab("QC1").Id.ToString())));
         }
 
         /// <summary>

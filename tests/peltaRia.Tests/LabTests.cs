@@ -35,7 +35,7 @@ namespace peltaRia.Tests
 
             Site.Request(labId: Site.Lab("QC2", state: 0).Id.ToString());
             new UserLoginAttribute().OnActionExecuting(context);
-            Assert.Equal("~/home/Login", ((RedirectResult)context.Result).Url);
+            Assert.Equal("~/Home/Login", ((RedirectResult)context.Result).Url);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace peltaRia.App_Start.Attribute
                 base.OnActionExecuting(filterContext);
             }
             else {
-                filterContext.Result = new RedirectResult(string.Format("~/backstage/Login?returnurl={0}", filterContext.RequestContext.HttpContext.Request.Url.AbsoluteUri));
+                filterContext.Result = new RedirectResult(string.Format("~/Backstage/Login?returnurl={0}", filterContext.RequestContext.HttpContext.Request.Url.AbsoluteUri));
             }
         }
     }

@@ -21,7 +21,7 @@ namespace peltaRia.App_Start.Attribute
             }
             else
             {
-                filterContext.Result = new RedirectResult("~/home/Login");
+                filterContext.Result = new RedirectResult("~/Home/Login");
             }
         }
     }
